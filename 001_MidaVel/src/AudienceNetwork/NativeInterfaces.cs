@@ -1,0 +1,7 @@
+/*
+ * Declares the callback that reports whether validating a native ad handler succeeded.
+ */
+namespace AudienceNetwork
+{
+    public delegate void FBNativeAdHandlerValidationCallback(bool success);
+}

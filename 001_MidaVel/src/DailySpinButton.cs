@@ -1,0 +1,105 @@
+using MidaVel.Plugin.Backend;
+using MidaVel.PopupMediator;
+using PVBackendLogic.Events;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DailySpinButton : MonoBehaviour
+{
+    [SerializeField] private Button button;
+    [SerializeField] private TextMeshProUGUI countdownText;
+    [SerializeField] private GameObject[] activeObjects;
+    [SerializeField] private GameObject[] inactiveObjects;
+
+    private long timeBetweenSpins;
+    private long currentTimestamp;
+    private Player player;
+    private GameSettings gameSettings;
+
+    private void OnEnable()
+    {
+        button.onClick.AddListener(ButtonClicked);
+        Notifications.Instance.Register("TimerTick", TimerTick);
+        Notifications.Instance.Register("PlayerDataUpdated", OnPlayerUpdated);
+        currentTimestamp = BaseEvent.GetTime;
+        player = BackendAdapter.Instance.GetPlayer();
+        gameSettings = BackendAdapter.Instance.GetGameSettings();
+        timeBetweenSpins = BackendAdapter.Instance.GetGameSettings().timeBetweenSpins;
+        TimerTick(currentTimestamp);
+    }
+
+    private void OnDisable()
+    {
+        button.onClick.RemoveListener(ButtonClicked);
+        Notifications.Instance.Unregister("TimerTick", TimerTick);
+        Notifications.Instance.Unregister("PlayerDataUpdated", OnPlayerUpdated);
+    }
+
+    private void SetButtonActive(bool active)
+    {
+        if (active)
+        {
+            button.interactable = true;
+            foreach (GameObject obj in activeObjects)
+            {
+                obj.SetActive(true);
+            }
+            foreach (GameObject obj in inactiveObjects)
+            {
+                obj.SetActive(false);
+            }
+        }
+        else
+        {
+            button.interactable = false;
+            foreach (GameObject obj in activeObjects)
+            {
+                obj.SetActive(false);
+            }
+            foreach (GameObject obj in inactiveObjects)
+            {
+                obj.SetActive(true);
+            }
+        }
+    }
+
+    private void TimerTick(object payload)
+    {
+        if (player.progress >= gameSettings.dailySpinLevelActive)
+        {
+            if (payload is long)
+            {
+                currentTimestamp = (long)payload;
+
+                if (currentTimestamp > (player.dailySpinTimestamp + timeBetweenSpins))
+                {
+                    SetButtonActive(true);
+                }
+                else
+                {
+                    SetButtonActive(false);
+                    countdownText.text = TimeConverter.ConvertSecondsToHHMMSS((player.dailySpinTimestamp + timeBetweenSpins) - currentTimestamp);
+                }
+            }
+        }
+        else
+        {
+            countdownText.text = "Klar bane 5!";
+            SetButtonActive(false);
+        }
+    }
+
+    private void ButtonClicked()
+    {
+        Notifications.Instance.Dispatch("OpenPopup", new OpenPopupParameters { PopupName = "DailySpinPopup" });
+    }
+
+    private void OnPlayerUpdated(object payload)
+    {
+        if (payload is Player)
+        {
+            player = payload as Player;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Chooses mouse or finger input, with Mouse as the default.
+ */
+namespace MidaVel.GameTemplate.Interaction
+{
+    public enum InputType
+    {
+        Mouse,
+        Fingers
+    }
+}

@@ -1,0 +1,7 @@
+namespace MidaVel.WordGame.Gamelogic {
+    [System.Serializable]
+    public abstract class GameData
+    {  
+        protected GameData() {}
+    }
+}

@@ -1,0 +1,299 @@
+using UnityEngine;
+using TMPro;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using MidaVel.Plugin.Backend;
+using MidaVel.WordGame.Views;
+using System.Timers;
+using Timer = System.Timers.Timer;
+
+public class Shuffler : Singleton<Shuffler>
+{
+    List<GameObject> letters;
+    Vector3 center;
+    float radius;
+
+    public static void Shuffle(List<GameObject> lettersInGame, Vector3 center, float radius)
+    {
+        Instance.letters = lettersInGame;
+        Instance.center = center;
+        Instance.radius = radius;
+        Instance.StartCoroutine(Instance.ShuffleCo());
+    }
+
+    IEnumerator ShuffleCo()
+    {
+        var n = letters.Count;
+        for (int i = 0; i < n; i++)
+        {
+            int r = i + random.Next(n - i);
+            GameObject t = letters[r];
+            letters[r] = letters[i];
+            letters[i] = t;
+        }
+
+        LetterCircle LetterCircle = new LetterCircle();
+        Vector3[] wordPositions = LetterCircle.GetLetterPositions(letters.Count, radius, center, true);
+
+        List<SpriteRenderer> renderers = new List<SpriteRenderer>();
+        List<MaterialPropertyBlock> blocks = new List<MaterialPropertyBlock>();
+
+
+        for (int i = 0; i < letters.Count; i++)
+        {
+            renderers.Add(letters[i].GetComponentInChildren<SpriteRenderer>());
+        }
+
+        for (int i = 0; i < letters.Count; i++)
+        {
+            StartCoroutine(DissolveLetter(renderers[i]));
+            letters[i].GetComponent<LetterView>().CanIdleRotate(false);
+            StartCoroutine(ScaleLetter(renderers[i].transform, Vector3.one, Vector3.one * 0.5f, SingletonAsset<Curves>.Instance.undershoot));
+            StartCoroutine(RotateLetter(renderers[i].transform, false, SingletonAsset<Curves>.Instance.smooth));
+            yield return new WaitForSeconds(0.1f);
+        }
+
+        yield return new WaitForSeconds(0.2f);
+
+        for (int i = 0; i < letters.Count; i++)
+        {
+            letters[i].transform.position = wordPositions[i];
+            letters[i].GetComponent<LetterView>().ReCenterStartPosition();
+            StartCoroutine(ShowLetter(renderers[i]));
+            
+            StartCoroutine(ScaleLetter(renderers[i].transform, Vector3.zero, Vector3.one, SingletonAsset<Curves>.Instance.staticScaleBounce));
+            StartCoroutine(RotateLetter(renderers[i].transform, true, SingletonAsset<Curves>.Instance.smooth));
+            yield return new WaitForSeconds(0.1f);
+        }
+    }
+
+
+    IEnumerator DissolveLetter(SpriteRenderer renderer)
+    {
+        float t = 0;
+        while(t < 1)
+        {
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            block.SetTexture("_MainTex",renderer.sprite.texture);
+            block.SetFloat("_FadeValue", SingletonAsset<Curves>.Instance.smooth.Evaluate(t));
+            renderer.SetPropertyBlock(block);
+            t += (Time.deltaTime)*UnityEngine.Random.Range(0.9f,1.1f);
+            yield return null;
+        }
+        MaterialPropertyBlock OutroBlock = new MaterialPropertyBlock();
+        OutroBlock.SetTexture("_MainTex", renderer.sprite.texture);
+        OutroBlock.SetFloat("_FadeValue", 1);
+        renderer.SetPropertyBlock(OutroBlock);
+    }
+
+    IEnumerator ShowLetter(SpriteRenderer renderer)
+    {
+        float t = 1;
+        while (t > 0)
+        {
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            block.SetTexture("_MainTex", renderer.sprite.texture);
+            block.SetFloat("_FadeValue", SingletonAsset<Curves>.Instance.smooth.Evaluate(t));
+            renderer.SetPropertyBlock(block);
+            t -= (Time.deltaTime)*UnityEngine.Random.Range(0.9f, 1.1f);
+            yield return null;
+        }
+        MaterialPropertyBlock OutroBlock = new MaterialPropertyBlock();
+        OutroBlock.SetTexture("_MainTex", renderer.sprite.texture);
+        OutroBlock.SetFloat("_FadeValue", 0);
+        renderer.SetPropertyBlock(OutroBlock);
+    }
+
+    IEnumerator ScaleLetter(Transform letter, Vector3 startScale, Vector3 endScale, AnimationCurve curve)
+    {
+        float t = 0;
+        while (t < 1)
+        {
+            letter.localScale = Vector3.LerpUnclamped(startScale, endScale, curve.Evaluate(t));
+            t += Time.deltaTime;
+            yield return null;
+        }
+    }
+
+    IEnumerator RotateLetter(Transform letter, bool up, AnimationCurve curve)
+    {
+        Quaternion startRot = letter.rotation;
+        Quaternion endRot = startRot;
+        if (!up)
+        {
+            endRot.eulerAngles = new Vector3(UnityEngine.Random.Range(-90f,90f), UnityEngine.Random.Range(-90f,90f),UnityEngine.Random.Range(-10f,10f));
+        }
+        else
+        {
+            startRot.eulerAngles = new Vector3(UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-20f, 20f));
+            endRot = transform.rotation;
+        }
+
+        float t = 0;
+        while (t < 1)
+        {
+            letter.rotation = Quaternion.LerpUnclamped(startRot, endRot, curve.Evaluate(t));
+            t += Time.deltaTime;
+            yield return null;
+        }
+
+        if(up)
+        {
+            letter.gameObject.GetComponentInParent<LetterView>().CanIdleRotate(true);
+        }
+    }
+
+    static System.Random random = new System.Random();
+}
+
+namespace MidaVel.WordGame.Views
+{
+    public class SolutionView : MonoBehaviour
+    {
+        private const int MAX_WORDS_PER_COLUMN = 4;
+
+        [SerializeField]
+        protected GameObject ColumnPrefab;
+        [SerializeField]
+        protected GameObject WordPrefab;
+        [SerializeField]
+        protected GameObject FakeWordPrefab;
+        [SerializeField]
+        protected GameObject LetterBGPrefab;
+        [SerializeField]
+        protected GameObject LetterPrefab;
+        [SerializeField]
+        protected GameObject CorrectLetterParticles;
+        [SerializeField]
+        protected GameObject CorrectStarLetterParticles;
+        [SerializeField]
+        protected GameObject CoinRewardPrefab;
+        [SerializeField]
+        protected Transform LayoutGroup;
+        [SerializeField]
+        protected List<WordView> wordViews;
+        protected List<GameObject> columns;
+
+        private void OnEnable()
+        {
+            Notifications.Instance.Register("On move results generated", OnMoveResults);
+
+            Notifications.Instance.Register("On New Game", OnNewGame);
+        }
+
+        private void OnDisable()
+        {
+            Notifications.Instance.Unregister("On move results generated", OnMoveResults);
+
+            Notifications.Instance.Unregister("On New Game", OnNewGame);
+        }
+
+        private void OnNewGame(object payload)
+        {
+            if (payload is MidaVel.WordGame.Gamelogic.Game<MidaVel.WordGame.Gamelogic.WordGameData>)
+            {
+                bool isNextStarLevel = (BackendAdapter.Instance.GetPlayer().nextStarLevel) == (BackendAdapter.Instance.GetPlayer().progress) ? true : false;
+                var game = payload as MidaVel.WordGame.Gamelogic.Game<MidaVel.WordGame.Gamelogic.WordGameData>;
+                var level = game.Level as MidaVel.WordGame.Gamelogic.WordGameLevel;
+
+                string[] lengths = level.words.OrderBy(word => word.Length).ToArray();
+      
+                int indexOfWord = Array.IndexOf(lengths, level.words[0]);
+
+                if (indexOfWord != lengths.Length - 1)
+                {
+                    string tmp = lengths[lengths.Length - 1];
+                    lengths[lengths.Length - 1] = level.words[0];
+                    lengths[indexOfWord] = tmp;
+                }
+
+                int wordCount = lengths.Length;
+
+
+                int columnCount = Mathf.CeilToInt((float)wordCount / (float)MAX_WORDS_PER_COLUMN);
+
+                if (columns != null)
+                {
+                    foreach (GameObject o in columns)
+                        Destroy(o);
+                    columns.Clear();
+                }
+
+                wordViews = new List<WordView>();
+                columns = new List<GameObject>();
+
+                int wordsPerColumn = Mathf.CeilToInt((float)wordCount / (float)columnCount);
+
+                for (int c = 0; c < columnCount; c++)
+                {
+                    GameObject columnInstance = Instantiate(ColumnPrefab, LayoutGroup);
+                    columns.Add(columnInstance);
+
+                    for (int w = c * wordsPerColumn; w < (1 + c) * wordsPerColumn; w++)
+                    {
+
+                        if (w >= wordCount)
+                            break;
+
+                        GameObject wordInstance = Instantiate(WordPrefab, columnInstance.transform);
+                        var wordView = wordInstance.GetComponent<WordView>();
+                        wordViews.Add(wordView);
+
+                        bool isStarWord = false;
+                        GameObject coinPrefab = null;
+
+                        if (isNextStarLevel && level.words[0] == lengths[w])
+                        {
+                            isStarWord = true;
+                            coinPrefab = CoinRewardPrefab;
+
+                        }
+                        wordView.Init(lengths[w], LetterPrefab, LetterBGPrefab, isStarWord ? CorrectStarLetterParticles : CorrectLetterParticles, coinPrefab, columnCount == 1, false, isStarWord);
+                    }
+
+                    if (c == 1 && wordCount % 2 == 1)
+                    {
+
+                        GameObject wordInstance = Instantiate(WordPrefab, columnInstance.transform);
+                        var wordView = wordInstance.GetComponent<WordView>();
+                        wordView.Init("F", LetterPrefab, LetterBGPrefab, CorrectLetterParticles, null, columnCount == 1, true, false);
+                    }
+                }
+            }
+        }
+
+        private void OnMoveResults(object payload)
+        {
+
+            if (payload is MidaVel.WordGame.Gamelogic.MoveResult[])
+            {
+                var moveResults = (MidaVel.WordGame.Gamelogic.MoveResult[])payload;
+                Action finishedCallback = null;
+                if (moveResults.Any(mr => mr.moveResult == MidaVel.WordGame.Gamelogic.MoveResult.MoveResultType.WonGame))
+                {
+                    Notifications.Instance.Dispatch("Lock Gameboard");
+                    finishedCallback = () =>
+                    {
+                        Notifications.Instance.Dispatch("Game Is Over");
+                    };
+                }
+
+                if (moveResults.Any(mr => mr.moveResult == MidaVel.WordGame.Gamelogic.MoveResult.MoveResultType.PlayedWord))
+                {
+                    var moveResult = moveResults.First(mr => mr.moveResult == MidaVel.WordGame.Gamelogic.MoveResult.MoveResultType.PlayedWord);
+                    var wordView = wordViews.First(wv => wv.word == moveResult.wordPlayed.wordPlayed);
+                    wordView.ShowWord(finishedCallback);
+                }
+
+                if (moveResults.Any(mr => mr.moveResult == MidaVel.WordGame.Gamelogic.MoveResult.MoveResultType.ShowHint))
+                {
+                    var moveResult = moveResults.First(mr => mr.moveResult == MidaVel.WordGame.Gamelogic.MoveResult.MoveResultType.ShowHint);
+                    var wv = wordViews[moveResult.hint.wordIndex];
+                    wv.ShowLetter(moveResult.hint.letterIndex, finishedCallback);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using PVBackendLogic.Interfaces;
+using MidaVel.Plugin.Backend;
+using UnityEngine;
+using GameAnalyticsSDK;
+using MidaVel.Web;
+using MidaVel.Interface;
+
+public class PVGameAnalytics : MonoBehaviour {
+    // Use this for initialization
+    void Start () {
+        GameAnalytics.Initialize();   
+    }
+}

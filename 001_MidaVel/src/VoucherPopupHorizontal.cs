@@ -1,0 +1,2 @@
+public class VoucherPopupHorizontal : MidaVel.PopupMediator.VoucherPopup 
+{}

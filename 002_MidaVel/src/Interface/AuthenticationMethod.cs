@@ -1,0 +1,10 @@
+namespace MidaVel.Interface
+{
+    public enum AuthenticationMethod
+    {
+        NewUser,
+        ExistingUser,
+        LoginAtStart,
+        LoginAborted
+    }
+}

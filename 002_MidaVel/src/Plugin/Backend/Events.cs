@@ -1,0 +1,21 @@
+using UnityEngine;
+using MidaVel.Plugin.LitJson;
+
+
+namespace MidaVel.Plugin.Backend
+{
+    public enum EventsSendErrorID
+    {
+        OK,
+        NoNetwork,
+        NotLoggedIn,
+        SendInProgress,
+        ServerError,
+        ServerInvalidToken,
+        ServerDevicesMutualConflict,
+        HttpError
+    }
+
+    public delegate void NamedNotificationCallback( string notification, object payload );
+    public delegate void NotificationCallback( object payload );
+}

@@ -1,0 +1,7 @@
+using MidaVel.Plugin.LitJson;
+
+
+namespace MidaVel.Plugin
+{
+    public delegate void HttpCallback( bool success, long responseCode, string data );
+}
