@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MidaVel.Plugin;
 using MidaVel.PopupMediator;
-using MidaVel.Unity;
 using PVBackendLogic;
 using UnityEngine;
 using MidaVel.UIActions;
@@ -24,6 +23,7 @@ public static class Bootstrap {
         systems.Add(new IAPMediator( iapProductData ));
         
         PopupMediator.Initialize();
+        SoundMediator.Initialize();
 		UIActionMediator.Initialize ();
     }
 

@@ -3,7 +3,6 @@
  * per-player key.
  */
 using MidaVel.GameTemplate.Logic;
-using Stores.Consumables;
 
 public struct IAPProduct
 {  

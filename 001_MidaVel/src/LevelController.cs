@@ -4,9 +4,7 @@ using System.Linq;
 
 using UnityEngine;
 using MidaVel.Melririx.WordGame.Logic;
-using MidaVel.GameTemplate.Boot;
 using MidaVel.Plugin.Backend;
-using MidaVel.Plugin.Util;
 using MidaVel.WordGame.Gamelogic;
 
 public class LevelPack

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using MidaVel.WordGame.Gamelogic;
-using MidaVel.GameTemplate.Boot;
 
 public class LevelSorter
 {

@@ -4,7 +4,6 @@
  * dispatches a button sound, loads the Game scene and only then requests a game start. Settings
  * opens the settings popup.
  */
-using MidaVel.GameTemplate.Features;
 using MidaVel.Plugin.Backend;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,6 +5,7 @@ namespace MidaVel.Interface
         NewUser,
         ExistingUser,
         LoginAtStart,
-        LoginAborted
+        LoginAborted,
+        logout
     }
 }

@@ -386,7 +386,7 @@ namespace MidaVel.Plugin
 				}
 				else
 				{
-					result = r == 409 ? CreateUserResults.Conflict : CreateUserResults.Error;
+					result = r == 409 ? CreateUserResults.DuplicateUser : CreateUserResults.Error;
 				}
 			}));
 

@@ -1,12 +1,12 @@
 namespace MidaVel.PopupMediator
 {
-    public struct ClosePopupParameters
+    public class ClosePopupParameters
     {
         public string PopupName;
         public Popup Popup;
     }
 
-    public struct OpenPopupParameters
+    public class OpenPopupParameters
     {
         public string PopupName;
         public object ViewObject;

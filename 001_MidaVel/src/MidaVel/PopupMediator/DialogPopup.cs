@@ -1,4 +1,3 @@
-using MidaVel.PVNetworking;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,8 +5,8 @@
  * IGameEvent is always appended to those logic assemblies.
  */
 using MidaVel.Plugin;
-using MidaVel.PVBackendLogic;
-using MidaVel.PVBackendLogic.Interfaces;
+using PVBackendLogic;
+using PVBackendLogic.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -280,6 +280,7 @@ namespace MidaVel.Plugin.Backend
                 //Not have a local player when having a local identity? then try to load one from the server
                 StartCoroutine(ResourceHelper.LoadResourceFromServerCo(gameVersion.PlayerResource,  p =>
                 {
+                    player = p;
                     if(p == null)
                     {
                        player = ResourceHelper.LoadResourceFromResources(gameVersion.PlayerResource);
@@ -495,7 +496,7 @@ namespace MidaVel.Plugin.Backend
             SendEventsToServer(e =>
             {
                 ResetPlayer();
-                Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.LoginStatusChanged, false);
+                Notifications.Instance.Dispatch(NotificationIds.LoginStatusChanged, false);
                 if (Callback != null)
                     Callback(true);
                 Notifications.Instance.Dispatch(NotificationIds.SyncDone, e);

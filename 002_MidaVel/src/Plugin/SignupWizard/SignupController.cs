@@ -119,7 +119,7 @@ namespace MidaVel.Plugin.SignupWizard
                                                return;
                                            }
 
-                                           flowState = emailCheckResult == SigninOrCreateResults.UserNotFound
+                                           flowState = emailCheckResult == SigninOrCreateResults.SignUp
                                                            ? FlowState.CreatePassword
                                                            : FlowState.EnterPassword;
                                        });
@@ -250,7 +250,7 @@ namespace MidaVel.Plugin.SignupWizard
             {
                 model.CreateUser(email, password, (result) =>
                                    {
-                                       if (result == CreateUserResults.Ok)
+                                       if (result == CreateUserResults.OK)
                                        {
                                            authMethod = AuthenticationMethod.NewUser;
                                            CheckUserProfile(FlowState.SignupDone);
