@@ -40,6 +40,8 @@ static class Program
             case "tap": return words.Length == 2 && Engine.Tap(words[1]);
             case "type": return words.Length >= 2 && Engine.Type(words[1], string.Join(" ", words.Skip(2)));
             case "drag": return words.Length >= 2 && Engine.Drag(words.Skip(1).ToArray());
+            case "pause": Engine.Pause(true); return true;
+            case "resume": Engine.Pause(false); return true;
             case "key": if (words.Length != 2) return false; Engine.Key(words[1]); return true;
             case "wait":
                 if (words.Length != 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var seconds)) return false;
