@@ -12,12 +12,12 @@ public class InGameBackground : MonoBehaviour
 
     private void OnEnable()
     {
-        Notifications.Instance.Register(NotificationIds.LoadLevel, OnLevelLoaded);
+        Notifications.Instance.Register(GameController.NotificationIds.LoadLevel, OnLevelLoaded);
     }
 
     private void OnDisable()
     {
-        Notifications.Instance.Unregister(NotificationIds.LoadLevel, OnLevelLoaded);
+        Notifications.Instance.Unregister(GameController.NotificationIds.LoadLevel, OnLevelLoaded);
     }
     
     private void Start()

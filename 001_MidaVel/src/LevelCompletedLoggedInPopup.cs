@@ -1,5 +1,4 @@
 using System.Collections;
-using DG.Tweening;
 using MidaVel.Plugin;
 using MidaVel.Plugin.Backend;
 using MidaVel.PopupMediator;

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using MidaVel.WordGame.Gamelogic;
-using MidaVel.Plugin.Backend.Interfaces;
-using MidaVel.GameTemplate.Boot;
 using MidaVel.Plugin.LitJson;
 
 public class LevelContainerComparer : MonoBehaviour

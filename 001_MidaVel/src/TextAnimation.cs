@@ -180,7 +180,7 @@ public class TextAnimation : MonoBehaviour
 			// lastCount + 1000, and the pitch rises by pitchIncrease each time.
 			if (currCount > lastCount + soundInterval && sound != null)
 			{
-				SoundManager.Instance.PlaySound(sound, pitch);
+				SoundManager.Instance.PlaySound(sound, pitch: pitch);
 				pitch += pitchIncrease;
 				lastCount = currCount;
 			}

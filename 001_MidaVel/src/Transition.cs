@@ -24,7 +24,6 @@ public class Transition : MonoBehaviour
             }
 
             instance = Camera.main.gameObject.AddComponent<Transition>();
-            instance.shaderMat = new Material(Shader.Find("Transitions/Transition"));
 
             return instance;
         }
@@ -37,6 +36,7 @@ public class Transition : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        if (shaderMat == null) shaderMat = new Material(Shader.Find("Transitions/Transition"));
     }
 
     /// <summary>

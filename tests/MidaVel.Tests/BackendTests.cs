@@ -88,6 +88,30 @@ namespace MidaVel.Tests
         }
 
         [Fact]
+        public void PopupsStackAndTheButtonsOfTheTopOneCloseIt()
+        {
+            var closed = new List<MidaVel.PopupMediator.ClosePopupParameters>();
+            NotificationCallback onClosed = p => closed.Add((MidaVel.PopupMediator.ClosePopupParameters)p);
+            Notifications.Instance.Register("ClosedPopup", onClosed);
+            PopupUtility.OpenPopup("MessagePopup", new MidaVel.PopupMediator.MessagePopupVO { Message = "Under" });
+            PopupUtility.OpenPopup("DialogPopup", new MidaVel.PopupMediator.DialogPopupVO { Message = "Sikker?" });
+            Engine.Run(0.1f);
+            Assert.Contains("\"Sikker?\"", Engine.Screen());
+
+            Assert.True(Engine.Tap("OKButton"));
+            var dialog = (MidaVel.PopupMediator.DialogPopup)closed.Single().Popup;
+            Assert.Equal(MidaVel.PopupMediator.DialogButtons.OK, dialog.ViewObject.ButtonPressed);
+            Assert.Equal("MessagePopup", MidaVel.PopupMediator.PopupMediator.Instance.Top.name);
+
+            PopupUtility.OpenPopup("DialogPopup", new MidaVel.PopupMediator.DialogPopupVO { Message = "Igen?" });
+            PopupUtility.ClosePopup("MessagePopup");
+            Notifications.Instance.Unregister("ClosedPopup", onClosed);
+            Assert.Equal("DialogPopup", MidaVel.PopupMediator.PopupMediator.Instance.Top.name);
+            Notifications.Instance.Dispatch("ClosePopup");
+            Assert.DoesNotContain("Igen?", Engine.Screen());
+        }
+
+        [Fact]
         public void LevelsStartWithTheTutorialsAndTheSeedFixesTheOrder()
         {
             var levels = Object.FindObjectOfType<LevelController>();

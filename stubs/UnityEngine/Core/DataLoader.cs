@@ -276,6 +276,18 @@ namespace UnityEngine
                 if (jo["prefab"] != null) return Adapt(Resources.Load<GameObject>((string)jo["prefab"]), type, (string)jo["prefab"], ctx);
                 if (jo["resource"] != null) return Resources.Load((string)jo["resource"], type);
             }
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && tok is JArray calls)
+            {
+                // [{"ref":"Path","type":"Component","method":"Name"}]: persistent listeners, as Unity's inspector sets them.
+                var evt = (Events.UnityEventBase)(current ?? New(type));
+                foreach (JToken c in calls)
+                {
+                    GameObject go = Resolve((string)c["ref"], ctx);
+                    Object target = c["type"] == null ? go : go?.GetComponent(FindType((string)c["type"]));
+                    evt.m_PersistentCalls.Add(new Events.PersistentCall { target = target, methodName = (string)c["method"] });
+                }
+                return evt;
+            }
             if (type == typeof(string)) return tok.Type == JTokenType.String ? (string)tok : tok.ToString(Newtonsoft.Json.Formatting.None);
             if (type.IsEnum) return tok.Type == JTokenType.String ? Enum.Parse(type, (string)tok, true) : Enum.ToObject(type, (long)tok);
             if (type.IsPrimitive || type == typeof(decimal)) return tok.ToObject(type);

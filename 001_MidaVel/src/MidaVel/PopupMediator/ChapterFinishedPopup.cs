@@ -1,4 +1,3 @@
-using MidaVel.Web;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +10,7 @@ using PVBackendLogic.Events;
 
 namespace MidaVel.PopupMediator
 {
-	public class ChapterFinishedPopup : Popup<GameFinishedPopupVO>
+	public class ChapterFinishedPopup : Popup<ChapterFinishedPopupVO>
 	{
 		[SerializeField]
 		private TextMeshProUGUI coinsEarned;

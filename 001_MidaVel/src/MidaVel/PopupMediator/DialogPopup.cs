@@ -9,13 +9,6 @@ namespace MidaVel.PopupMediator
     [SerializeField]
     TMP_Text message;
 
-    public override void Awake()
-    {
-      base.Awake();
-      availableActions["ok"] = o => OKClicked();
-      availableActions["cancel"] = o => CancelClicked();
-    }
-
     public override void Show(DialogPopupVO viewObject)
     {
       base.Show(viewObject);

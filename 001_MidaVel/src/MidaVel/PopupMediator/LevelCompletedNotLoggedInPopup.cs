@@ -1,4 +1,3 @@
-using DG.Tweening;
 using MidaVel.Plugin;
 using MidaVel.Plugin.Backend;
 using UnityEngine;

@@ -2,8 +2,8 @@
  * Opens and closes popups by name and keeps the open ones on a stack, the last opened on top.
  * "OpenPopup" (OpenPopupParameters) finds the popup, puts it on top, activates it, sorts its canvas
  * above the popup below it, shows it with the view object and sends "Opening Popup".
- * "ClosePopup" closes the top popup (null), the popup of that name (a name), or the given popup;
- * it sends "Closing Popup", hides and deactivates it, takes it off the stack and sends "ClosedPopup"
+ * "ClosePopup" closes the top popup (null) or the open popup of that name (a name, as a popup's
+ * own close and its buttons' actions pass); it sends "Closing Popup", hides and deactivates it, takes it off the stack and sends "ClosedPopup"
  * (ClosePopupParameters). A popup is a GameObject of that name holding a Popup: one already loaded
  * (active or not), else an instance of the prefab Resources "Popups/<name>", made under a popup
  * canvas that survives scene loads and reused from then on.
@@ -48,11 +48,6 @@ namespace MidaVel.PopupMediator
                 openPopups.RemoveAll(p => p == null);
                 return openPopups.Count > 0 ? openPopups[openPopups.Count - 1] : null;
             }
-        }
-
-        public bool IsOpen(string popupName)
-        {
-            return openPopups.Exists(p => p != null && p.gameObject.name == popupName);
         }
 
         private void OnOpenPopup(object payload)
@@ -100,14 +95,6 @@ namespace MidaVel.PopupMediator
             else if (payload is string)
             {
                 popup = openPopups.FindLast(p => p != null && p.gameObject.name == (string)payload);
-            }
-            else if (payload is Popup && openPopups.Contains((Popup)payload))
-            {
-                popup = (Popup)payload;
-            }
-            else if (payload is ClosePopupParameters)
-            {
-                popup = openPopups.FindLast(p => p != null && p.gameObject.name == ((ClosePopupParameters)payload).PopupName);
             }
 
             if (popup == null)

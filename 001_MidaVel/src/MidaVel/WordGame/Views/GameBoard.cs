@@ -119,7 +119,7 @@ namespace MidaVel.WordGame.Views
 
 				lettersInSoup.Add(lv);
 
-				SoundManager.Instance.PlaySound("TouchLetter", letterPitch);
+				SoundManager.Instance.PlaySound("TouchLetter", pitch: letterPitch);
 				letterPitch += PITCH_INCREASE;
 			}
 		}
@@ -135,7 +135,7 @@ namespace MidaVel.WordGame.Views
 
 				letterPitch -= PITCH_INCREASE;
 
-				SoundManager.Instance.PlaySound("TouchLetter", letterPitch);
+				SoundManager.Instance.PlaySound("TouchLetter", pitch: letterPitch);
 			}
 		}
 

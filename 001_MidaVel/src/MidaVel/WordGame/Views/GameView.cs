@@ -20,6 +20,7 @@ namespace MidaVel.WordGame.Views
 		{
 			Notifications.Instance.Unregister("On New Game", OnNewGame);
 			Notifications.Instance.Unregister("Game Is Over", GameOver);
+			Notifications.Instance.Unregister("On Interaction", OnInteraction);
 		}
 
 		public void OnNewGame(object payload)

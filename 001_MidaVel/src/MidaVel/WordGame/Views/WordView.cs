@@ -158,7 +158,7 @@ namespace MidaVel.WordGame.Views
             animateTo.z = coinInstance.transform.position.z;
             var animation = new AnimateTo(animateTo, animatable, "Animations/UI/IngameCoinReward", null, null, false) { callback = () => {
                 Destroy(coinInstance);
-                SoundManager.Instance.PlaySound("CoinShort", pitch);
+                SoundManager.Instance.PlaySound("CoinShort", pitch: pitch);
                 pitch  += PITCH_INCREASE;
 
                 Notifications.Instance.Dispatch("Lock Coin Count", false);

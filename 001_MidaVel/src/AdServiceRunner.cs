@@ -1,0 +1,8 @@
+/*
+ * The object AdService runs the ad code's coroutines on.
+ */
+using UnityEngine;
+
+public class AdServiceRunner : MonoBehaviour
+{
+}
