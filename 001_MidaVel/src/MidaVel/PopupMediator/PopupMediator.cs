@@ -6,7 +6,7 @@
  * own close and its buttons' actions pass); it sends "Closing Popup", hides and deactivates it, takes it off the stack and sends "ClosedPopup"
  * (ClosePopupParameters). A popup is a GameObject of that name holding a Popup: one already loaded
  * (active or not), else an instance of the prefab Resources "Popups/<name>", made under a popup
- * canvas that survives scene loads and reused from then on.
+ * canvas in the active scene and reused until that scene unloads.
  */
 using System.Collections.Generic;
 using MidaVel.Plugin.Backend;
@@ -151,7 +151,6 @@ namespace MidaVel.PopupMediator
             if (popupCanvas == null)
             {
                 GameObject canvasObject = new GameObject("PopupCanvas");
-                Object.DontDestroyOnLoad(canvasObject);
                 popupCanvas = canvasObject.AddComponent<Canvas>();
                 popupCanvas.sortingOrder = BaseSortingOrder;
             }
