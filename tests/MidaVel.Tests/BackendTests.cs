@@ -45,6 +45,7 @@ namespace MidaVel.Tests
         [InlineData(200, EventsSendErrorID.OK)]
         public void SyncStatusCodesAreMappedToTheirErrors(int status, EventsSendErrorID expected)
         {
+            Engine.Run(0.5f);
             game.Server.SyncStatus = status == 200 ? (int?)null : status;
             EventsSendErrorID? result = null;
             Object.FindObjectOfType<PVBackend>().SendEventsToServer(e => result = e);

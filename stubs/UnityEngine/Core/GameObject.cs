@@ -82,6 +82,7 @@ namespace UnityEngine
                 foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour) DataLoader.ApplyUnityDefaults(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             EngineLoop.ComponentAdded(c);

@@ -93,7 +93,11 @@ namespace UnityEngine
             var image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null) return "[image " + image.sprite.name + "]";
             var sr = go.GetComponent<SpriteRenderer>();
-            if (sr != null && sr.enabled && sr.sprite != null) return "[sprite " + sr.sprite.name + "]";
+            if (sr != null && sr.enabled && sr.sprite != null)
+            {
+                Vector2 at = ScreenPoint(go); // where on the screen, in pixels: world sprites move
+                return "[sprite " + sr.sprite.name + " at " + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y) + "]";
+            }
             return null;
         }
 

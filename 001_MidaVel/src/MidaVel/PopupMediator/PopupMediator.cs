@@ -78,6 +78,7 @@ namespace MidaVel.PopupMediator
             {
                 canvas = popup.gameObject.AddComponent<Canvas>();
             }
+            canvas.overrideSorting = true;
             canvas.sortingOrder = (below != null ? below.GetComponent<Canvas>().sortingOrder : BaseSortingOrder) + 1;
 
             popup.Show(parameters.ViewObject);
