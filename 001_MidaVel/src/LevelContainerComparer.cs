@@ -29,7 +29,7 @@ public class LevelContainerComparer : MonoBehaviour
         var removableList = new List<WordGameLevel>();
         for (int i = 0; i < lc.Levels.Length; i++) {
             for (int j = 0; j < lc2.Levels.Length; j++) {
-                if (identicalLists && i == j) continue;
+                if (identicalLists && j <= i) continue;
                 if (LevelsIdentical(lc.Levels[i], lc2.Levels[j])) {
                     string message = string.Format("levels {0} from {1} and {2} from {3} are identical.", i.ToString(), lc.name, j.ToString(), lc2.name);
                     Debug.Log(message);

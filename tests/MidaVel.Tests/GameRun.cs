@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using MidaVel.Server;
+using Newtonsoft.Json.Linq;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -43,6 +44,25 @@ namespace MidaVel.Tests
             process.WaitForExit();
             Log = errors.Result;
             return output;
+        }
+
+        /// <summary>
+        /// A returning device player: the token and the player as the game stores them, the intro seen.
+        /// </summary>
+        public void StorePlayer(string token, JObject playerChanges = null)
+        {
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(Path.Combine(DataFolder, "prefs.json"),
+                new JObject { ["JalviVik.AuthToken"] = token, ["HasSeenIntroVideo"] = 1 }.ToString());
+            if (playerChanges == null) return;
+            var player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "player.json")));
+            player.Merge(playerChanges);
+            File.WriteAllText(Path.Combine(DataFolder, "PVPlugin.resource.player.json"), player.ToString());
+        }
+
+        public JObject StoredPlayer()
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(DataFolder, "PVPlugin.resource.player.json")));
         }
 
         public void Dispose()

@@ -8,13 +8,6 @@ namespace MidaVel.Tests
     /// <summary>Part 1 of shared/JOBS.md, the start, played through the host.</summary>
     public class StartTests
     {
-        static void StoreToken(GameRun run, string token)
-        {
-            Directory.CreateDirectory(run.DataFolder);
-            File.WriteAllText(Path.Combine(run.DataFolder, "prefs.json"),
-                new JObject { ["JalviVik.AuthToken"] = token, ["HasSeenIntroVideo"] = 1 }.ToString());
-        }
-
         [Fact]
         public void FirstStartPlaysTheIntroThenShowsTheStartScreenAndTheSecondGoesStraightThere()
         {
@@ -64,7 +57,7 @@ namespace MidaVel.Tests
         public void AnAccountWithOutdatedTermsOpensTheSignupAtTheTermsStep()
         {
             using var run = new GameRun();
-            StoreToken(run, run.Server.IssueToken("user-1", "email"));
+            run.StorePlayer(run.Server.IssueToken("user-1", "email"));
             run.Server.Consents["user-1"] = new System.Collections.Generic.List<MidaVel.Server.Consent>
             {
                 new MidaVel.Server.Consent { legal_package_id = 13, policy = 1, terms_conditions = 0, consent_form = 1, application_id = 6 }
@@ -82,7 +75,7 @@ namespace MidaVel.Tests
             run.Server.TokenLifetime = System.TimeSpan.FromSeconds(-10);
             string expired = run.Server.IssueToken("user-1", "email");
             run.Server.TokenLifetime = System.TimeSpan.FromHours(1);
-            StoreToken(run, expired);
+            run.StorePlayer(expired);
             run.Play("wait 3");
             Assert.Contains("TokenExpired", run.Log);
             string stored = (string)JObject.Parse(File.ReadAllText(Path.Combine(run.DataFolder, "prefs.json")))["JalviVik.AuthToken"];
@@ -104,7 +97,7 @@ namespace MidaVel.Tests
                 "{\"name\":\"SetPlayerDataEvent\",\"v\":1,\"key\":\"v\",\"value\":1}",
             };
             run.Play("pause", "resume", "wait 2");
-            var player = JObject.Parse(File.ReadAllText(Path.Combine(run.DataFolder, "PVPlugin.resource.player.json")));
+            var player = run.StoredPlayer();
             Assert.Equal(300, (int)player["inventory"]["coins"]);
             Assert.Equal(1, (int)player["v"]);
         }
