@@ -66,53 +66,9 @@ namespace TMPro
         }
     }
 
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : TextInputBase
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-
-        [SerializeField] protected string m_Text = "";
         public TMP_Text textComponent;
-        public Graphic placeholder;
-        public ContentType contentType = ContentType.Standard;
-        public int characterLimit;
-        public bool readOnly;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        public int caretPosition { get; set; }
-
-        public string text { get { return m_Text; } set { SetText(value); } }
-
-        void SetText(string value)
-        {
-            value = value ?? "";
-            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
-            if (m_Text == value) return;
-            m_Text = value;
-            caretPosition = Mathf.Min(caretPosition, value.Length);
-            UpdateLabel();
-            onValueChanged.Invoke(m_Text);
-        }
-
-        void UpdateLabel()
-        {
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
-            if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
-        }
-
-        protected virtual void Start() => UpdateLabel();
-
-        public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
-
-        // What a player's typing does: the new text, then the end of editing.
-        public bool TypeText(string value)
-        {
-            if (!IsActive() || !IsInteractable() || readOnly) return false;
-            text = value;
-            MoveTextEnd(false);
-            onEndEdit.Invoke(m_Text);
-            return true;
-        }
+        protected override void ShowText(string shown) { if (textComponent != null) textComponent.text = shown; }
     }
 }

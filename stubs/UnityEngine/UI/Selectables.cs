@@ -183,14 +183,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    // What InputField and TextMesh Pro's TMP_InputField share: the text, its limit and events, and typing.
+    public abstract class TextInputBase : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
-        [SerializeField] string m_Text = "";
-        public Text textComponent;
+        [SerializeField] protected string m_Text = "";
         public Graphic placeholder;
         public ContentType contentType = ContentType.Standard;
         public int characterLimit;
@@ -215,9 +215,11 @@ namespace UnityEngine.UI
 
         void UpdateLabel()
         {
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text;
+            ShowText(contentType == ContentType.Password ? new string('*', m_Text.Length) : m_Text);
             if (placeholder != null) placeholder.enabled = m_Text.Length == 0;
         }
+
+        protected abstract void ShowText(string shown);
 
         protected virtual void Start() => UpdateLabel();
 
@@ -232,5 +234,11 @@ namespace UnityEngine.UI
             onEndEdit.Invoke(m_Text);
             return true;
         }
+    }
+
+    public class InputField : TextInputBase
+    {
+        public Text textComponent;
+        protected override void ShowText(string shown) { if (textComponent != null) textComponent.text = shown; }
     }
 }
