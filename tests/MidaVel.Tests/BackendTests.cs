@@ -79,8 +79,9 @@ namespace MidaVel.Tests
         }
 
         [Fact]
-        public void PopupsAndButtonsPlayTheirSounds()
+        public void TheStartScreenPlaysItsMusicAndPopupsAndButtonsTheirSounds()
         {
+            Assert.Contains("MelririxLoop", AudioSource.Played);
             AudioSource.Played.Clear();
             PopupUtility.OpenPopup("MessagePopup", new MidaVel.PopupMediator.MessagePopupVO { Message = "Hej" });
             Notifications.Instance.Dispatch("ClosePopup");
