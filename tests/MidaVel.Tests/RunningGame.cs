@@ -14,10 +14,12 @@ namespace MidaVel.Tests
     {
         public readonly StandInServer Server = new StandInServer(Path.Combine(AppContext.BaseDirectory, "Resources"));
 
+        readonly string dataFolder = Path.Combine(Path.GetTempPath(), "MidaVel.Tests", Guid.NewGuid().ToString("N"));
+
         public RunningGame()
         {
             Environment.SetEnvironmentVariable("MIDAVEL_SERVER", Server.Start());
-            Environment.SetEnvironmentVariable("MIDAVEL_DATA", Path.Combine(Path.GetTempPath(), "MidaVel.Tests", Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("MIDAVEL_DATA", dataFolder);
             Engine.Start();
             Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartGame>() != null, 30);
         }
@@ -26,6 +28,7 @@ namespace MidaVel.Tests
         {
             Engine.Quit();
             Server.Dispose();
+            Directory.Delete(dataFolder, true);
         }
     }
 
