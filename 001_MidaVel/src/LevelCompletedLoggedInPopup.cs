@@ -12,7 +12,7 @@ using MidaVel.UIActions;
 /// <summary>
 /// A view that shows default information about a voucher and a button to show the details + code.
 /// </summary>
-public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>
+public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>, PVAdService.IPlayCallback
 {
     private const int COINS_TO_SPAWN = 5;
     private const float COINS_PER_SECOND = 8f;
@@ -40,6 +40,8 @@ public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>
     private TextMeshProUGUI adTitle;
     [SerializeField]
     private TextMeshProUGUI adPrice;
+    [SerializeField]
+    private PopupButton watchVideoButton;
 
     private LevelCompletedLoggedInPopupVO vo;
     
@@ -57,6 +59,7 @@ public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>
         IngameTopbar.Instance.SetVouchersVisible(true);
 
         voucherPoints.text = "0";
+        watchVideoButton.gameObject.SetActive(AdService.MelririxService.HasAd(PVAdService.AdFormat.MelririxVideoAd) || AdService.Service.HasAd(PVAdService.AdFormat.RewardedVideo));
 
         if(vo.voucherData != null)
         {
@@ -121,6 +124,30 @@ public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>
         availableActions[vouchersButton.uiAction] = o => {
             PopupUtility.OpenPopup("WebViewPopup", new WebViewPopupVO { Url = WebViewPopupVO.VoucherShopUrl() });
         };
+
+        // The house video when there is one, else AdMob's rewarded video.
+        availableActions[watchVideoButton.uiAction] = o => {
+            if (AdService.MelririxService.HasAd(PVAdService.AdFormat.MelririxVideoAd))
+                AdService.MelririxService.RegisterPlayerCallback(this).PlayAd(PVAdService.AdFormat.MelririxVideoAd);
+            else
+                AdService.Service.RegisterPlayerCallback(this).PlayAd(PVAdService.AdFormat.RewardedVideo);
+        };
+    }
+
+    public void OnAdWatched(PVAdService.AdFormat format)
+    {
+        watchVideoButton.gameObject.SetActive(false);
+        Notifications.Instance.Dispatch(GameTemplate.NotificationIds.GameEvents.RewardPlayer, null);
+    }
+
+    public void OnAdClosed(PVAdService.AdFormat format)
+    {
+        AdService.MelririxService.UnregisterPlayerCallback(this);
+        AdService.Service.UnregisterPlayerCallback(this);
+    }
+
+    public void OnAdWatchStarted(PVAdService.AdFormat format)
+    {
     }
 	
     public void DoubleVouchers(object payload)

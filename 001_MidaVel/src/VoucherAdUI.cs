@@ -40,6 +40,7 @@ public class VoucherAdUI : MonoBehaviour {
 
         foreach (Button b in EnterVoucherButtons)
         {
+            b.onClick.RemoveListener(OnVoucherClicked);
             b.onClick.AddListener(OnVoucherClicked);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads' InterstitialAd (legacy API): loads after a short delay, then plays by raising opening and, later, closed.
+// Stand-in for Google Mobile Ads' InterstitialAd (legacy API): loads after a short delay, then plays as a full-screen ad (AdScreen) by raising opening and, when the ad ends or is closed, closed.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -69,7 +69,7 @@ namespace GoogleMobileAds.Api
         {
             yield return null;
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
-            yield return new WaitForSeconds(AdRunner.PlaySeconds);
+            yield return AdScreen.Play("InterstitialAd", toEnd => { });
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
     }

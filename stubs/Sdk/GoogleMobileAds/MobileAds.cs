@@ -1,7 +1,8 @@
-// Stand-in for Google Mobile Ads (GoogleMobileAds.Api, legacy API): start-up, ad requests and the event arguments; Gender and NativeAdType are in the game's GoogleMobileAds folder.
+// Stand-in for Google Mobile Ads (GoogleMobileAds.Api, legacy API): start-up, ad requests, the event arguments and the full-screen ad; Gender and NativeAdType are in the game's GoogleMobileAds folder.
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace GoogleMobileAds.Api
 {
@@ -51,7 +52,7 @@ namespace GoogleMobileAds.Api
     {
         // Game seconds from a request to the ad being loaded, and an ad's playing time.
         internal const float LoadSeconds = 0.5f;
-        internal const float PlaySeconds = 1f;
+        internal const float PlaySeconds = 5f;
 
         private static AdRunner instance;
 
@@ -64,6 +65,32 @@ namespace GoogleMobileAds.Api
                 instance = runner.AddComponent<AdRunner>();
             }
             instance.StartCoroutine(routine);
+        }
+    }
+
+    // A full-screen ad: an object on top of every scene ("InterstitialAd", "RewardedVideoAd") with its text and
+    // a close button ("CloseAdButton"). It plays for PlaySeconds; ended hears true when it ran to its end, false
+    // when the close button was tapped first. Either way it is gone then.
+    internal static class AdScreen
+    {
+        internal static IEnumerator Play(string name, Action<bool> ended)
+        {
+            GameObject view = new GameObject(name);
+            UnityEngine.Object.DontDestroyOnLoad(view);
+            Canvas canvas = view.AddComponent<Canvas>();
+            canvas.overrideSorting = true;
+            canvas.sortingOrder = short.MaxValue;
+            GameObject text = new GameObject("Text");
+            text.transform.SetParent(view.transform);
+            text.AddComponent<Text>().text = "Advertisement";
+            GameObject close = new GameObject("CloseAdButton");
+            close.transform.SetParent(view.transform);
+            bool closed = false;
+            close.AddComponent<Button>().onClick.AddListener(() => closed = true);
+            float end = Time.time + AdRunner.PlaySeconds;
+            while (!closed && Time.time < end) yield return null;
+            UnityEngine.Object.Destroy(view);
+            ended(!closed);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads' RewardBasedVideoAd (legacy API): one shared video ad that loads after a short delay and plays by raising opening, started, rewarded and closed on later frames.
+// Stand-in for Google Mobile Ads' RewardBasedVideoAd (legacy API): one shared video ad that loads after a short delay and plays as a full-screen ad (AdScreen) by raising opening, started, rewarded (only when watched to its end) and closed on later frames.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -74,8 +74,9 @@ namespace GoogleMobileAds.Api
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
             yield return null;
             if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
-            yield return new WaitForSeconds(AdRunner.PlaySeconds);
-            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
+            bool watched = false;
+            yield return AdScreen.Play("RewardedVideoAd", toEnd => watched = toEnd);
+            if (watched && OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
             yield return null;
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }

@@ -83,7 +83,7 @@ namespace MidaVel.PopupMediator
         Debug.Log("Close");
       };
       availableActions[vouchersButton.uiAction] = (o) => {
-        PopupUtility.OpenPopup("WebViewPopup", WebViewPopupVO.VoucherShopUrl());
+        PopupUtility.OpenPopup("WebViewPopup", new WebViewPopupVO { Url = WebViewPopupVO.VoucherShopUrl() });
         Debug.Log("Voucher shop");
       };
       availableActions[registerButton.uiAction] = (o) => {
