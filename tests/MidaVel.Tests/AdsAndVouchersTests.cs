@@ -1,6 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using MidaVel.Plugin.Backend;
+using MidaVel.PopupMediator;
 using Newtonsoft.Json.Linq;
+using PVAdService;
+using PVBackendLogic.Events;
+using SolleTo;
+using UnityEngine;
 using Xunit;
 
 namespace MidaVel.Tests
@@ -20,21 +29,42 @@ namespace MidaVel.Tests
             return output.Split("Game (scene)").Skip(1).ToArray();
         }
 
+        // The sixth level (past gameSettings.interstitialAdsStartIndex 5), won with hints.
+        static string[] PlayTheSixthLevel(GameRun run, bool adFree, params string[] then)
+        {
+            run.StorePlayer(run.Server.IssueToken("player-1", "device"), new JObject
+            {
+                ["progress"] = 5, ["seed"] = 123456789, ["hasBoughtAdFree"] = adFree, ["inventory"] = new JObject { ["coins"] = 1000 }
+            });
+            var lines = new[] { "wait 3", "tap PlayButton", "wait 3" }.Concat(Enumerable.Repeat("tap HintButton", 20)).Concat(new[] { "wait 5", "screen" });
+            return Screens(run.Play(lines.Concat(then).ToArray()));
+        }
+
         [Fact]
         public void PastTheStartIndexTheInterstitialPlaysBetweenLevelsAndTheCardAsksAGuestToSignUp()
         {
-            using var run = Returning("device", new JObject { ["progress"] = 5, ["inventory"] = new JObject { ["coins"] = 1000 } });
-            var lines = new[] { "wait 3", "tap PlayButton", "wait 3" }.Concat(Enumerable.Repeat("tap HintButton", 20))
-                .Concat(new[] { "wait 5", "screen", "tap VoucherButton", "wait 1", "screen", "tap CloseButton", "tap NextButton", "wait 1", "screen", "wait 5", "screen" });
-            string[] screens = Screens(run.Play(lines.ToArray()));
+            using var run = new GameRun();
+            string[] screens = PlayTheSixthLevel(run, false, "tap VoucherButton", "wait 1", "screen", "tap CloseButton", "tap NextButton", "wait 1", "screen", "wait 5", "screen");
 
             Assert.Contains("LevelCompletedNotLoggedInPopup", screens[0]);
-            Assert.Matches("AdTitle  \"(Cinema ticket|Gift card 100 kr|Weekend for two)\"", screens[0]);
+            Assert.Matches("HeaderImage \\[image https://vouchers.example/images/\\d.png\\]\\s+Title  \"(Cinema ticket|Gift card 100 kr|Weekend for two)\"", screens[0]);
+            Assert.Contains("CantAfford", screens[0]);
             Assert.Single(Regex.Matches(screens[1], "PreSignupPopup"));
             Assert.Contains("InterstitialAd", screens[2]);
             Assert.Contains("\"Bane 7\"", screens[2]);
             Assert.DoesNotContain("InterstitialAd", screens[3]);
             Assert.DoesNotContain("Popup", screens[3]);
+        }
+
+        [Fact]
+        public void APlayerWhoBoughtNoAdsGoesOnWithoutOne()
+        {
+            using var run = new GameRun();
+            string[] screens = PlayTheSixthLevel(run, true, "tap NextButton", "wait 1", "screen");
+
+            Assert.Contains("\"Bane 7\"", screens[1]);
+            Assert.DoesNotContain("InterstitialAd", screens[1]);
+            Assert.DoesNotContain("RegisterEvents interstitial ad", run.Log);
         }
 
         [Fact]
@@ -57,6 +87,149 @@ namespace MidaVel.Tests
             Assert.Equal(2 * int.Parse(earned), (int)run.StoredPlayer()["vp"]);
             // One page opens: the web-view popup on the screen, or the mediator's word that it has no data for it.
             Assert.Equal(1, Regex.Matches(screens[4], "WebViewPopup").Count + Regex.Matches(run.Log, "There is no popup named WebViewPopup").Count);
+        }
+    }
+
+    /// <summary>The ad services, the voucher feed and the voucher popups in the running game.</summary>
+    [Collection("running game")]
+    public class AdsAndVouchersRulesTests
+    {
+        sealed class Listener : IPlayCallback, IRequestCallback
+        {
+            public readonly List<string> Calls = new List<string>();
+            public void OnAdWatched(AdFormat format) { Calls.Add("watched " + format); }
+            public void OnAdClosed(AdFormat format) { Calls.Add("closed " + format); }
+            public void OnAdWatchStarted(AdFormat format) { Calls.Add("started " + format); }
+            public void OnAdAvailable(AdFormat format) { Calls.Add("available " + format); }
+            public void OnAdNotAvailable(AdFormat format) { Calls.Add("not available " + format); }
+        }
+
+        static void SetPlayer(string key, int value)
+        {
+            Notifications.Instance.DispatchGameEvent(new DebugSetPlayerDataEvent { key = key, value = value });
+        }
+
+        [Fact]
+        public void AHouseVideoWatchedToItsEndIsRememberedAndNotOfferedAgain()
+        {
+            IAdService service = AdService.MelririxService;
+            var house = (IMelririxAdsImplementation)service;
+            house.ClearAllWatchedMelririxVideos();
+            var listener = new Listener();
+            service.RegisterPlayerCallback(listener);
+            var urls = new List<string>();
+            try
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    service.PlayAd(AdFormat.MelririxVideoAd);
+                    urls.Add(UnityEngine.Object.FindObjectOfType<MelririxAdsPopup>().ViewObject.Url);
+                    if (i == 0) Engine.Tap("MelririxAdsPopup/CloseButton");
+                    Engine.Run(4);
+                }
+            }
+            finally
+            {
+                service.UnregisterPlayerCallback(listener);
+            }
+
+            Assert.Equal(urls[0], urls[1]);
+            Assert.NotEqual(urls[1], urls[2]);
+            Assert.True(house.HasVideoBeenSeen(urls[2]));
+            Assert.Equal(new[] { "started", "closed", "started", "watched", "closed", "started", "watched", "closed" },
+                listener.Calls.Select(c => c.Split(' ')[0]));
+            Assert.False(service.HasAd(AdFormat.MelririxVideoAd));
+            Assert.False(UnityEngine.Object.FindObjectOfType<MelririxAdsPopup>() != null);
+            house.ClearAllWatchedMelririxVideos();
+            Assert.True(service.HasAd(AdFormat.MelririxVideoAd));
+            Assert.False(service.HasAd(AdFormat.RewardedVideo));
+        }
+
+        [Fact]
+        public void AdmobHasAnAdOfAFormatOnceLoadedAndTellsItsListenersHowItPlayed()
+        {
+            var admob = new AdmobController();
+            var listener = new Listener();
+            admob.RegisterRequestCallback(listener).RegisterPlayerCallback(listener);
+            Assert.False(admob.HasAd(AdFormat.Interstitial));
+            admob.RequestAd(AdFormat.Interstitial);
+            admob.RequestAd(AdFormat.RewardedVideo);
+            Engine.Run(1);
+            Assert.True(admob.HasAd(AdFormat.Interstitial));
+            Assert.True(admob.HasAd(AdFormat.RewardedVideo));
+            Assert.False(admob.HasAd(AdFormat.Banner));
+            Assert.False(admob.HasAd(AdFormat.MelririxVideoAd));
+
+            admob.PlayAd(AdFormat.Interstitial);
+            Engine.Run(1);
+            Assert.Contains("InterstitialAd", Engine.Screen());
+            Engine.Tap("CloseAdButton");
+            Engine.Run(0.5f);
+            Assert.False(admob.HasAd(AdFormat.Interstitial));
+            admob.PlayAd(AdFormat.RewardedVideo);
+            Engine.Run(1);
+            Engine.Tap("CloseAdButton");
+            Engine.Run(0.5f);
+            admob.RequestAd(AdFormat.RewardedVideo);
+            Engine.Run(1);
+            admob.PlayAd(AdFormat.RewardedVideo);
+            Engine.Run(6);
+            admob.UnregisterPlayerCallback(listener);
+            admob.UnregisterRequestCallback(listener);
+
+            Assert.Equal(new[] { "available Interstitial", "available RewardedVideo", "started Interstitial", "closed Interstitial",
+                "started RewardedVideo", "started RewardedVideo", "closed RewardedVideo",
+                "available RewardedVideo", "started RewardedVideo", "started RewardedVideo", "watched RewardedVideo", "closed RewardedVideo" }, listener.Calls);
+            Assert.DoesNotContain("RewardedVideoAd", Engine.Screen());
+        }
+
+        [Fact]
+        public void TheVouchersNearestThePlayersPointsComeFirstAndAWatchedVideoAddsTheLevelsVouchersAgain()
+        {
+            SetPlayer("vp", 400);
+            VoucherAdService feed = VoucherAdService.Instance;
+            Engine.Run(2);
+            Assert.Equal(new[] { 500, 150 }, VoucherAdService.GetCloseVouchers(2).Select(v => v.price));
+            Assert.Equal(new[] { 500, 150, 2500 }, VoucherAdService.GetCloseVouchers(5).Select(v => v.price));
+
+            Notifications.Instance.DispatchGameEvent(new DoubleVoucherAdWatchedEvent { vouchersEarned = 7 });
+            Assert.Equal(407, BackendAdapter.Instance.GetPlayer().vp);
+            UnityEngine.Object.Destroy(feed.gameObject);
+        }
+
+        [Fact]
+        public void TheVoucherPopupOpensByNameCountsThePointsAndOpensItsPages()
+        {
+            SetPlayer("vp", 234);
+            var pages = new List<string>();
+            NotificationCallback onOpen = p => { if (((OpenPopupParameters)p).ViewObject is WebViewPopupVO) pages.Add(((WebViewPopupVO)((OpenPopupParameters)p).ViewObject).Url); };
+            Notifications.Instance.Register("OpenPopup", onOpen);
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            try
+            {
+                PopupUtility.OpenPopup(PopupNames.VoucherPopup, new VoucherPopupVO { Player = BackendAdapter.Instance.GetPlayer() });
+                Engine.Run(4);
+                Assert.Contains("VoucherPoints  \"234\"", Engine.Screen());
+                Engine.Tap("VoucherPopup/AccountButton");
+                Engine.Tap("VoucherPopup/VouchersButton");
+                Console.SetOut(output);
+                Engine.Tap("VoucherPopup/LinkButton");
+                Console.SetOut(console);
+                Engine.Tap("VoucherPopup/CloseButton");
+                Engine.Run(0.5f);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Notifications.Instance.Unregister("OpenPopup", onOpen);
+            }
+
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("/login/", pages[0]);
+            Assert.Contains("/voucher-shop/", pages[1]);
+            Assert.Contains("OpenURL https://www.voucher-portal.example", output.ToString());
+            Assert.DoesNotContain("VoucherPopup", Engine.Screen());
         }
     }
 }
