@@ -344,6 +344,8 @@ public class GameController : MonoBehaviour, PVAdService.IPlayCallback
 
 	public void OnAdClosed(PVAdService.AdFormat format)
 	{
+		if (format != PVAdService.AdFormat.Interstitial)
+			return;
 		ShowNextLevel();
 	}
 
