@@ -1,10 +1,8 @@
 using MidaVel.IAP;
 using PVBackendLogic.Events;
 using System.Collections.Generic;
-using MidaVel.Web;
 using LitJson;
 using MidaVel.Interface;
-using Plugin.PVPlugin;
 using MidaVel.Plugin.Backend;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -155,12 +153,12 @@ public class PVAdjust : MonoBehaviour
         
             if (payload is AuthenticationMethod)
             {
-		if((AuthenticationMethod)payload == AuthenticationMethod.Register)
+		if((AuthenticationMethod)payload == AuthenticationMethod.NewUser)
                 {
                     SendAdjustEvent(tokens[AdjustEvents.CreateNewUser]);
 
                 }
-                else if((AuthenticationMethod)payload == AuthenticationMethod.Login)
+                else if((AuthenticationMethod)payload == AuthenticationMethod.ExistingUser)
                 {
                     SendAdjustEvent(tokens[AdjustEvents.Loggedin]);
                 }

@@ -2,7 +2,6 @@ using PVBackendLogic.Interfaces;
 using MidaVel.Plugin.Backend;
 using UnityEngine;
 using GameAnalyticsSDK;
-using MidaVel.Web;
 using MidaVel.Interface;
 
 public class PVGameAnalytics : MonoBehaviour {

@@ -8,5 +8,6 @@ public class PVOneSignal : MonoBehaviour
     {
         OneSignal.SetRequiresUserPrivacyConsent(true);
         OneSignal.StartInit("ONESIGNAL_APP_ID").EndInit();
+        Notifications.Instance.Register("PushNotificationsAccepted", o => OneSignal.UserDidProvideConsent(true));
     }
 }

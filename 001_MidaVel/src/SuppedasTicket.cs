@@ -48,8 +48,8 @@ public class SuppedasTicket : ZenDeskTicket
             $"\nProcessor Frequency: {SystemInfo.processorFrequency}" +
             $"\nProcessor Type: {SystemInfo.processorType}" +
             $"\n------------------------" +
-            $"\nLevels played: {JsonUtility.ToJson(player.progress)}" +
-            $"\nLevel Seed: {JsonUtility.ToJson(player.seed)}" +
+            $"\nLevels played: {player.progress}" +
+            $"\nLevel Seed: {player.seed}" +
             $"\nFull Player data: {JsonUtility.ToJson(player)}" +
             $"\n-------------------------\n";
 

@@ -36,6 +36,7 @@ public static class OneSignal
     public static void UserDidProvideConsent(bool consent)
     {
         UserProvidedConsent = consent;
+        Debug.Log("OneSignal: user consent " + (consent ? "given" : "revoked"));
         StartIfAllowed();
     }
 
