@@ -1,7 +1,6 @@
 using MidaVel.IAP;
 using PVBackendLogic.Events;
 using System.Collections.Generic;
-using LitJson;
 using MidaVel.Interface;
 using MidaVel.Plugin.Backend;
 using UnityEngine;
