@@ -65,7 +65,7 @@ public class SettingsPopup : Popup
     public override void Awake()
     {
         base.Awake();
-
+        if (!hasRestorePurchases)
             Destroy(restoreButton.transform.parent.gameObject);
 
         Notifications.Instance.Register("PurchasesRestored", OnPurchasesRestored);
@@ -104,6 +104,8 @@ public class SettingsPopup : Popup
         Player player = BackendAdapter.Instance.GetPlayer();
         Notifications.Instance.Dispatch("ToggleMusic", player.music);
         Notifications.Instance.Dispatch("ToggleSound", player.sound);
+        ToggleMusic(player.music);
+        ToggleSound(player.sound);
 
         SetLoginButtonText();
     }
@@ -164,7 +166,7 @@ public class SettingsPopup : Popup
         if (IdentityBackend.Instance.HasPVUser)
         {
             BackendAdapter.Instance.LogOut(
-                onDone: (s) =>
+                callBack: (s) =>
                 {
                     FBHelper.ClearData();
                     Notifications.Instance.Dispatch("LoginStatusChanged", false);

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using MidaVel.Plugin.Analytics;
 using MidaVel.PopupMediator;
 
 public class TutorialPopup : Popup

@@ -85,6 +85,7 @@ public class UniWebView : MonoBehaviour
         {
             string url = loadingUrl;
             loadingUrl = null;
+            Debug.Log("UniWebView shows " + url);
             if (OnPageFinished != null) OnPageFinished(this, 200, url);
         }
 

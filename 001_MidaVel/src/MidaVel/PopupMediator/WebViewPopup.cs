@@ -106,7 +106,7 @@ namespace MidaVel.PopupMediator
             SetScreenRotation(false);
 
             StopAllCoroutines();
-            StartCoroutine(WaitToSync(4));
+            BackendAdapter.Instance.StartCoroutine(WaitToSync(4));
 
             if (uniWebView) GameObject.Destroy(uniWebView);
         }

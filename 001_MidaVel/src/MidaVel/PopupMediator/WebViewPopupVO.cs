@@ -11,7 +11,7 @@ namespace MidaVel.PopupMediator
 
     public static string VoucherUrl (int voucherId)
     {
-      string token = IdentityBackend.Instance.UserToken.ToString();
+      string token = IdentityBackend.Instance.UserToken?.ToString();
       return string.Format("{0}/voucher/?id={5}&plugin={1}&application_id={2}&partner={3}&token={4}",
         PVSettings.AuthWebBaseURL,
         PVSettings.PluginID,
@@ -24,7 +24,7 @@ namespace MidaVel.PopupMediator
 
     public static string VoucherShopUrl()
     {
-      string token = IdentityBackend.Instance.UserToken.ToString();
+      string token = IdentityBackend.Instance.UserToken?.ToString();
       return string.Format("{0}/voucher-shop/?id=1&plugin={1}&application_id={2}&partner={3}&token={4}",
         PVSettings.AuthWebBaseURL,
         PVSettings.PluginID,
@@ -36,7 +36,7 @@ namespace MidaVel.PopupMediator
 
     public static string MyAccountUrl()
     {
-      string token = IdentityBackend.Instance.UserToken.ToString();
+      string token = IdentityBackend.Instance.UserToken?.ToString();
       return string.Format("{0}/login/?plugin={1}&application_id={2}&partner={3}&token={4}",
         PVSettings.AuthWebBaseURL,
         PVSettings.PluginID,
