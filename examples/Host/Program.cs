@@ -13,7 +13,9 @@ static class Program
         StandInServer server = null;
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MIDAVEL_SERVER")))
         {
-            server = new StandInServer(Path.Combine(AppContext.BaseDirectory, "Resources"));
+            string serverData = Environment.GetEnvironmentVariable("MIDAVEL_SERVER_DATA");
+            server = new StandInServer(Path.Combine(AppContext.BaseDirectory, "Resources"),
+                string.IsNullOrEmpty(serverData) ? Path.Combine(Path.GetTempPath(), "MidaVel.Server") : serverData);
             Environment.SetEnvironmentVariable("MIDAVEL_SERVER", server.Start());
         }
         Engine.Start();

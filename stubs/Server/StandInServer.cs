@@ -16,7 +16,9 @@ namespace MidaVel.Server
 {
     /// <summary>
     /// One HTTP server on 127.0.0.1 for all the game's hosts; a request's Host header picks the server.
-    /// State is in memory and public, for the host and the tests to read and set.
+    /// State is in memory and public, for the host and the tests to read and set. Given a data folder, the server
+    /// also keeps it there (one JSON file, written after each request that may change it, read at start), as a real
+    /// server keeps its users and players.
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
@@ -67,11 +69,14 @@ namespace MidaVel.Server
         static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 
-        sealed class TokenInfo { public string UserId; public string Type; public long Exp; }
-        readonly ConcurrentDictionary<string, TokenInfo> issuedTokens = new ConcurrentDictionary<string, TokenInfo>();
+        public sealed class TokenInfo { public string UserId; public string Type; public long Exp; }
+        ConcurrentDictionary<string, TokenInfo> issuedTokens = new ConcurrentDictionary<string, TokenInfo>();
         TcpListener listener;
+        readonly string stateFile;          // null: memory only
+        readonly string defaultPlayer;      // the new player a user's first synced events start from
 
-        public StandInServer(string resourcesFolder = null)
+        /// <param name="dataFolder">Where the server keeps its state; null keeps it in memory only.</param>
+        public StandInServer(string resourcesFolder = null, string dataFolder = null)
         {
             if (resourcesFolder != null && Directory.Exists(resourcesFolder))
             {
@@ -80,8 +85,40 @@ namespace MidaVel.Server
                     string name = Path.GetFileNameWithoutExtension(file);
                     if (name != "player")
                         Resources[name] = File.ReadAllText(file);
+                    else
+                        defaultPlayer = File.ReadAllText(file);
                 }
             }
+            if (dataFolder == null)
+                return;
+            Directory.CreateDirectory(dataFolder);
+            stateFile = Path.Combine(dataFolder, "server.json");
+            if (File.Exists(stateFile))
+                JsonConvert.PopulateObject(File.ReadAllText(stateFile), new State(this),
+                    new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+        }
+
+        /// <summary>What the server keeps in its data folder.</summary>
+        sealed class State
+        {
+            readonly StandInServer s;
+            public State(StandInServer server) { s = server; }
+            public ConcurrentDictionary<string, string> Players { get => s.Players; set => s.Players = value; }
+            public ConcurrentDictionary<string, string> LastDeviceIds { get => s.LastDeviceIds; set => s.LastDeviceIds = value; }
+            public ConcurrentDictionary<string, List<string>> ReturnEvents { get => s.ReturnEvents; set => s.ReturnEvents = value; }
+            public ConcurrentDictionary<string, string> DeviceUsers { get => s.DeviceUsers; set => s.DeviceUsers = value; }
+            public ConcurrentDictionary<string, Account> Accounts { get => s.Accounts; set => s.Accounts = value; }
+            public ConcurrentDictionary<string, List<Consent>> Consents { get => s.Consents; set => s.Consents = value; }
+            public ConcurrentDictionary<string, TokenInfo> Tokens { get => s.issuedTokens; set => s.issuedTokens = value; }
+            public ConcurrentQueue<Ticket> Tickets { get => s.Tickets; set => s.Tickets = value; }
+        }
+
+        void Save()
+        {
+            if (stateFile == null)
+                return;
+            lock (stateFile)
+                File.WriteAllText(stateFile, JsonConvert.SerializeObject(new State(this)));
         }
 
         public string Start(int port = 0)
@@ -133,7 +170,12 @@ namespace MidaVel.Server
                 {
                     Request request = Request.Read(stream);
                     if (request != null)
-                        Handle(request).Write(stream);
+                    {
+                        Response response = Handle(request);
+                        if (request.Method != "GET" || request.Host == FacebookAuthHost)
+                            Save();
+                        response.Write(stream);
+                    }
                 }
                 catch (IOException) { }   // the client went away
             }
@@ -215,6 +257,9 @@ namespace MidaVel.Server
             List<string> received = ReceivedEvents.GetOrAdd(user.UserId, _ => new List<string>());
             lock (received)
                 received.AddRange(events.Select(e => e.ToString(Formatting.None)));
+            if (defaultPlayer != null && events.Count > 0)
+                lock (Players)
+                    Players[user.UserId] = PlayerLogic.Run(Players.GetValueOrDefault(user.UserId) ?? defaultPlayer, Resources, events);
 
             // The game ignores the answer to its game-data sync (X-PV-GameData), so return events wait for the next one.
             if (r.Header("X-PV-GameData") != null)

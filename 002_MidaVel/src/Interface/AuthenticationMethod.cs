@@ -5,7 +5,6 @@ namespace MidaVel.Interface
         NewUser,
         ExistingUser,
         LoginAtStart,
-        LoginAborted,
-        logout
+        LoginAborted
     }
 }

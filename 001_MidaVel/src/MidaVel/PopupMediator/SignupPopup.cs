@@ -47,7 +47,7 @@ namespace MidaVel.PopupMediator
       AuthenticationMethod authenticationMethod = (AuthenticationMethod)payload;
 
       // handle if user logged out
-      if (authenticationMethod == AuthenticationMethod.logout) {
+      if (authenticationMethod == AuthenticationMethod.LoginAborted) {
         BackendAdapter.Instance.LogOut((b) => {
           // When logout is completed, logout loop is finished, notify about logged out
           Notifications.Instance.Dispatch("LoginStatusChanged", false);
