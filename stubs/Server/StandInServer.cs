@@ -373,7 +373,8 @@ namespace MidaVel.Server
                     Account account = AccountByEmail((string)JObject.Parse(r.Body)["email"]);
                     if (account == null)
                         return NotFound();
-                    RecoveryCodes[account.Email] = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+                    string code = RecoveryCodes[account.Email] = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
+                    Console.Error.WriteLine("[Mail to " + account.Email + "] Your code: " + code);   // the e-mail, on the host's log
                     return new Response(200, "{}");
                 }
                 case "PUT /password/recovery/confirm":                         // I10

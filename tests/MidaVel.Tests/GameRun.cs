@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using MidaVel.Server;
 using Newtonsoft.Json.Linq;
 
@@ -14,18 +15,37 @@ namespace MidaVel.Tests
     /// </summary>
     public sealed class GameRun : IDisposable
     {
-        public readonly StandInServer Server = new StandInServer(Path.Combine(AppContext.BaseDirectory, "Resources"));
-        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "MidaVel.Tests", Guid.NewGuid().ToString("N"));
+        public StandInServer Server { get; private set; }
+        public string DataFolder;   // the phone's storage; another folder is another phone on the same server
         public string Log { get; private set; }
-        readonly string serverUrl;
+        string serverUrl;
+        readonly string root = Path.Combine(Path.GetTempPath(), "MidaVel.Tests", Guid.NewGuid().ToString("N"));
+        readonly string serverFolder;
 
-        public GameRun()
+        /// <param name="serverKeepsState">the server keeps its state in a folder, so that it can restart on it</param>
+        public GameRun(bool serverKeepsState = false)
         {
+            DataFolder = Path.Combine(root, "phone");
+            serverFolder = serverKeepsState ? Path.Combine(root, "server") : null;
+            RestartServer();
+        }
+
+        /// <summary>A new server stand-in on what the last one kept.</summary>
+        public void RestartServer()
+        {
+            Server?.Dispose();
+            Server = new StandInServer(Path.Combine(AppContext.BaseDirectory, "Resources"), serverFolder);
             serverUrl = Server.Start();
         }
 
         /// <summary>Starts the game, types the lines and returns what the host printed.</summary>
         public string Play(params string[] lines)
+        {
+            return Play((object[])lines);
+        }
+
+        /// <summary>As Play; a Func&lt;string&gt; line is made when the host has done the lines before it.</summary>
+        public string Play(params object[] lines)
         {
             var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
             {
@@ -38,12 +58,25 @@ namespace MidaVel.Tests
             start.Environment["MIDAVEL_DATA"] = DataFolder;
             using var process = Process.Start(start);
             var errors = process.StandardError.ReadToEndAsync();
-            process.StandardInput.Write(string.Join("\n", lines) + "\n");
+            var output = new StringBuilder();
+            for (int i = 0; i < lines.Length; i++)
+            {
+                if (lines[i] is Func<string> later)
+                {
+                    process.StandardInput.WriteLine("mark " + i);   // echoed as "? mark i" once done
+                    process.StandardInput.Flush();
+                    string line;
+                    while ((line = process.StandardOutput.ReadLine()) != null && line != "? mark " + i)
+                        output.AppendLine(line);
+                    lines[i] = later();
+                }
+                process.StandardInput.WriteLine(lines[i]);
+            }
             process.StandardInput.Close();
-            string output = process.StandardOutput.ReadToEnd();
+            output.Append(process.StandardOutput.ReadToEnd());
             process.WaitForExit();
             Log = errors.Result;
-            return output;
+            return output.ToString();
         }
 
         /// <summary>
@@ -68,7 +101,7 @@ namespace MidaVel.Tests
         public void Dispose()
         {
             Server.Dispose();
-            if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+            if (Directory.Exists(root)) Directory.Delete(root, true);
         }
     }
 }

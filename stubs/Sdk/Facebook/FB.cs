@@ -86,7 +86,30 @@ namespace Facebook.Unity
                 }
                 result = new GraphResult(answer, null);
             }
-            if (callback != null) callback(result);
+            // A Graph request goes over the network: the answer comes in a later frame, as the SDK's does.
+            if (callback != null) GraphRunner.Later(() => callback(result));
+        }
+    }
+
+    internal class GraphRunner : UnityEngine.MonoBehaviour
+    {
+        private static GraphRunner instance;
+
+        internal static void Later(Action answer)
+        {
+            if (instance == null)
+            {
+                var runner = new UnityEngine.GameObject("Facebook");
+                DontDestroyOnLoad(runner);
+                instance = runner.AddComponent<GraphRunner>();
+            }
+            instance.StartCoroutine(Answer(answer));
+        }
+
+        private static System.Collections.IEnumerator Answer(Action answer)
+        {
+            yield return null;
+            answer();
         }
     }
 
