@@ -118,7 +118,9 @@ namespace MidaVel.Server
             if (stateFile == null)
                 return;
             lock (stateFile)
-                File.WriteAllText(stateFile, JsonConvert.SerializeObject(new State(this)));
+                for (int tries = 0; ; tries++)
+                    try { File.WriteAllText(stateFile, JsonConvert.SerializeObject(new State(this))); return; }
+                    catch (InvalidOperationException) when (tries < 3) { }   // a list changed while written: write again
         }
 
         public string Start(int port = 0)
