@@ -78,6 +78,8 @@ namespace MidaVel.Tests
         [Fact]
         public void APurchaseAddsItsPacksCoinsAndNoAdsTurnsTheAdsOff()
         {
+            foreach (string bought in new[] { "hasBoughtAdFree", "iapPurchasses.noAdsBought" })
+                Notifications.Instance.DispatchGameEvent(new PVBackendLogic.Events.DebugSetPlayerDataEvent { key = bought, value = false });
             int coins = Player.inventory.GetCount("coins");
             Notifications.Instance.DispatchGameEvent(new IAPPurchaseEvent { inventoryId = "iap_coins_tier3.inventory" });
             Assert.Equal(coins + 2500, Player.inventory.GetCount("coins"));
