@@ -42,7 +42,7 @@ public class DailySpinController : MonoBehaviour
     private void ActivateReward(float degrees)
     {
         degrees -= rewardsOffset;
-        degrees %= 360f;
+        degrees = (degrees % 360f + 360f) % 360f;
 
         float countedDegrees = 0;
 

@@ -1,6 +1,5 @@
 using MidaVel.Plugin.Backend;
 using PVBackendLogic.Events;
-using MidaVel.Web;
 using MidaVel.PopupMediator;
 using System.Collections;
 using System.Collections.Generic;

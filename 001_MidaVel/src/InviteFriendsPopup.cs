@@ -154,7 +154,7 @@ public class InviteFriendsPopup : Popup {
                     null,
                     false) { callback = () => {
                         Destroy(coinsInstance);
-                        SoundManager.Instance.PlaySound("CoinShort", pitch);
+                        SoundManager.Instance.PlaySound("CoinShort", pitch: pitch);
                         pitch += PITCH_INCREASE;
                     } };
                 coinsAnimation.Play(this);
