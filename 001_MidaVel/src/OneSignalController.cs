@@ -24,7 +24,7 @@ public class OneSignalController : Singleton<OneSignalController>
         var data = new Dictionary<string, object>
         {
             { "template_id", notification.templateId },
-            { "send_after", DateTime.UtcNow.AddSeconds(delaySeconds).ToString("yyyy-MM-dd HH:mm:ss") + " GMT+0000" }
+            { "send_after", DateTime.UtcNow.AddSeconds(delaySeconds).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + " GMT+0000" }
         };
 
         OneSignal.PostNotification(data,
