@@ -181,35 +181,5 @@ namespace MidaVel.Tests
                 userToken.SetValue(IdentityBackend.Instance, had);
             }
         }
-
-        [Fact]
-        public void TheSettingsAskForTheRestoreAndOpenTheSupportForm()
-        {
-            var asked = new List<object>();
-            NotificationCallback onRestore = p => asked.Add("restore");
-            NotificationCallback onOpen = p => asked.Add(p);
-            Notifications.Instance.Register("RestorePurchases", onRestore);
-            Notifications.Instance.Register("OpenPopup", onOpen);
-            try
-            {
-                PopupUtility.OpenPopup("SettingsPopup");
-                Engine.Run(0.1f);
-                Assert.True(Engine.Tap("SettingsPopup/Buttons/RestoreRow/RestoreButton"));
-                Assert.Contains("restore", asked);
-                Engine.Run(1);
-                Assert.Contains("RestoreButton [button]", Engine.Screen());
-                Assert.True(Engine.Tap("SettingsPopup/Buttons/SupportButton"));
-                var support = (OpenPopupParameters)asked.Last();
-                Assert.Equal("ZendeskPopup", support.PopupName);
-                Assert.Equal(typeof(SuppedasTicket), ((ZenDeskVO)support.ViewObject).ticketType);
-            }
-            finally
-            {
-                Notifications.Instance.Unregister("RestorePurchases", onRestore);
-                Notifications.Instance.Unregister("OpenPopup", onOpen);
-                PopupUtility.ClosePopup("ZendeskPopup");
-                PopupUtility.ClosePopup("SettingsPopup");
-            }
-        }
     }
 }

@@ -69,9 +69,12 @@ namespace MidaVel.Tests
             bool restored = false;
             NotificationCallback answer = p => restored = true;
             Notifications.Instance.Register("PurchasesRestored", answer);
-            Notifications.Instance.Dispatch("RestorePurchases");
+            PopupUtility.OpenPopup("SettingsPopup");
+            Engine.Run(0.1f);
+            Assert.True(Engine.Tap("SettingsPopup/Buttons/RestoreRow/RestoreButton"));
             Engine.Run(0.1f);
             Notifications.Instance.Unregister("PurchasesRestored", answer);
+            PopupUtility.ClosePopup("SettingsPopup");
             Assert.True(restored);
         }
 

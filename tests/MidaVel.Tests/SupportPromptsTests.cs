@@ -86,8 +86,9 @@ namespace MidaVel.Tests
         [Fact]
         public void TheSupportFormShowsSubmitOnlyWhenValidAndSendsTheTicketWithDeviceAndPlayerFields()
         {
-            // As SettingsPopup's support button opens it.
-            PopupUtility.OpenPopup("ZendeskPopup", new ZenDeskVO { ticketType = typeof(SuppedasTicket) });
+            PopupUtility.OpenPopup("SettingsPopup");
+            Engine.Run(0.1f);
+            Assert.True(Engine.Tap("SettingsPopup/Buttons/SupportButton"));
             Engine.Run(0.5f);
             Assert.DoesNotContain("SubmitButton [button]", Engine.Screen());
             Engine.Type("ZendeskPopup/Name", "Ann");
@@ -103,6 +104,7 @@ namespace MidaVel.Tests
             int before = game.Server.Tickets.Count;
             Assert.True(Engine.Tap("ZendeskPopup/SubmitButton"));
             Assert.True(Engine.RunUntil(() => !Engine.Screen().Contains("ZendeskPopup"), 10));
+            PopupUtility.ClosePopup("SettingsPopup");
             Ticket ticket = game.Server.Tickets.Skip(before).Single();
             Assert.Equal("Suppedas Support Ticket " + Application.version, ticket.Subject);
             Assert.Equal(("Ann", "ann@example.com", "The hint costs too much"), (ticket.Name, ticket.Email, ticket.Body));

@@ -9,17 +9,18 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Step = 1f / 60f;
-        internal static float s_Time, s_DeltaTime, s_Unscaled, s_Real;
+        internal static float s_DeltaTime;
+        internal static double s_Time, s_Unscaled, s_Real;   // summed in double, so long runs do not drift
         internal static int s_FrameCount;
-        public static float time => s_Time;
+        public static float time => (float)s_Time;
         public static float deltaTime => s_DeltaTime;
-        public static float unscaledTime => s_Unscaled;
+        public static float unscaledTime => (float)s_Unscaled;
         public static float unscaledDeltaTime => s_FrameCount == 0 ? 0f : Step;
-        public static float realtimeSinceStartup => s_Real;
-        public static float timeSinceLevelLoad => s_Time - EngineLoop.levelLoadTime;
+        public static float realtimeSinceStartup => (float)s_Real;
+        public static float timeSinceLevelLoad => (float)s_Time - EngineLoop.levelLoadTime;
         public static float smoothDeltaTime => s_DeltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => s_Time;
+        public static float fixedTime => (float)s_Time;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => s_FrameCount;
         internal static void Advance()
@@ -30,7 +31,7 @@ namespace UnityEngine
             s_Unscaled += Step;
             s_Real += Step;
         }
-        internal static void Reset() { s_Time = s_DeltaTime = s_Unscaled = s_Real = 0; s_FrameCount = 0; timeScale = 1f; }
+        internal static void Reset() { s_Time = s_Unscaled = s_Real = 0; s_DeltaTime = 0; s_FrameCount = 0; timeScale = 1f; }
     }
 
     public static class Debug
