@@ -53,7 +53,8 @@ namespace MidaVel.Tests
             Assert.Contains("InterstitialAd", screens[2]);
             Assert.Contains("\"Bane 7\"", screens[2]);
             Assert.DoesNotContain("InterstitialAd", screens[3]);
-            Assert.DoesNotContain("Popup", screens[3]);
+            Assert.DoesNotContain("LevelCompleted", screens[3]);
+            Assert.Contains("\"Bane 7\"", screens[3]);
         }
 
         [Fact]
