@@ -86,8 +86,8 @@ namespace MidaVel.Tests
             Assert.Contains("VoucherPoints  \"" + 2 * int.Parse(earned) + "\"", screens[3]);
             Assert.DoesNotContain("WatchVideoButton", screens[3]);
             Assert.Equal(2 * int.Parse(earned), (int)run.StoredPlayer()["vp"]);
-            // One page opens: the web-view popup on the screen, or the mediator's word that it has no data for it.
-            Assert.Equal(1, Regex.Matches(screens[4], "WebViewPopup").Count + Regex.Matches(run.Log, "There is no popup named WebViewPopup").Count);
+            Assert.Contains("WebViewPopup", screens[4]);
+            Assert.Single(Regex.Matches(run.Log, "Opening webview with url: https://www.voucher-portal.example/voucher/\\?id=\\d&"));
         }
     }
 
