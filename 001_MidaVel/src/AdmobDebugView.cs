@@ -39,6 +39,7 @@ public class AdmobDebugView : MonoBehaviour, PVAdService.IRequestCallback, PVAdS
 
     private void Awake()
     {
+        textFieldsQueue = new Queue<Text>(textFields);
         Destroy(gameObject);
     }
 

@@ -216,7 +216,9 @@ public class PVVideoPlayer : MonoBehaviour
 
 	private void VideoEnded(bool videoWatchedToEnd)
 	{
-		// The callback is not cleared here.
+		// The callback is not cleared here. The wait for preparation stops too, so it cannot end
+		// the video a second time.
+		StopAllCoroutines();
 		videoPlayer.Stop();
 		renderTarget.gameObject.SetActive(value: false);
 		if (videoTimer != null)

@@ -39,6 +39,7 @@ public class StartGame : MonoBehaviour
   {
     if (PlayButton.interactable)
     {
+      PlayButton.interactable = false;
       SoundManager.Instance.StopMusic("MelririxLoop",0.5f);
       Notifications.Instance.Dispatch("Play Button Sound",null);      
       // The start request is dispatched from the load callback, so it fires only after GetScene

@@ -135,7 +135,7 @@ public class Transition : MonoBehaviour
             shaderMat.SetFloat("_Transition", 1 - t);
         }
 
-        shaderMat.SetFloat("_Transition", 0);
+        shaderMat.SetFloat("_Transition", 1);
 
         callbackOnEnd?.Invoke();
     }

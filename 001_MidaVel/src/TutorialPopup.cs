@@ -45,6 +45,8 @@ public class TutorialPopup : Popup
             if(i == currentIdx)
             {
                 slides[i].gameObject.SetActive(true);
+                slides[i].anchorMin = new Vector2(0, 0);
+                slides[i].anchorMax = new Vector2(1, 1);
                 slideDots[i].color = activeSlideColor;
             }
             else
@@ -53,6 +55,7 @@ public class TutorialPopup : Popup
                 slideDots[i].color = inActiveSlideColor;
             }
         }
+        SetButtonsInteractive(true);
         UpdateButtonVisibility();
     }
 

@@ -232,5 +232,79 @@ namespace MidaVel.Tests
             Assert.Contains("OpenURL https://www.voucher-portal.example", output.ToString());
             Assert.DoesNotContain("VoucherPopup", Engine.Screen());
         }
+
+        // Hands its place over to the next listener when told the ad is there or was watched.
+        sealed class HandingOver : IPlayCallback, IRequestCallback
+        {
+            readonly AdmobController admob;
+            readonly Listener next;
+            public HandingOver(AdmobController admob, Listener next) { this.admob = admob; this.next = next; }
+            public void OnAdWatched(AdFormat format) { admob.UnregisterPlayerCallback(this); admob.RegisterPlayerCallback(next); }
+            public void OnAdClosed(AdFormat format) { }
+            public void OnAdWatchStarted(AdFormat format) { }
+            public void OnAdAvailable(AdFormat format) { admob.UnregisterRequestCallback(this); admob.RegisterRequestCallback(next); }
+            public void OnAdNotAvailable(AdFormat format) { }
+        }
+
+        [Fact]
+        public void AListenerChangingTheListenersInItsCallbackLeavesTheOthersToHearTheLoadAndTheReward()
+        {
+            var admob = new AdmobController();
+            var other = new Listener();
+            var next = new Listener();
+            var handing = new HandingOver(admob, next);
+            admob.RegisterRequestCallback(handing).RegisterRequestCallback(other);
+            admob.RegisterPlayerCallback(handing).RegisterPlayerCallback(other);
+            try
+            {
+                admob.RequestAd(AdFormat.Interstitial);
+                Engine.Run(1);
+                admob.RequestAd(AdFormat.RewardedVideo);
+                Engine.Run(1);
+                admob.PlayAd(AdFormat.RewardedVideo);
+                Engine.Run(6);
+            }
+            finally
+            {
+                foreach (var listener in new IPlayCallback[] { handing, other, next }) admob.UnregisterPlayerCallback(listener);
+                foreach (var listener in new IRequestCallback[] { handing, other, next }) admob.UnregisterRequestCallback(listener);
+            }
+
+            Assert.Contains("available Interstitial", other.Calls);
+            Assert.Contains("watched RewardedVideo", other.Calls);
+            Assert.Contains("available RewardedVideo", next.Calls);
+        }
+
+        [Fact]
+        public void AVideoThatFailsToLoadEndsOnceAsNotWatched()
+        {
+            var popup = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Popups/MelririxAdsPopup"));
+            popup.SetActive(true);
+            var ends = new List<bool>();
+            popup.GetComponentInChildren<PVVideoPlayer>().Play("", ends.Add);
+            Engine.Run(6);
+            UnityEngine.Object.Destroy(popup);
+
+            Assert.Equal(new[] { false }, ends);
+        }
+
+        [Fact]
+        public void TheAdmobDebugViewWritesALoggedAdEventIntoItsTextFields()
+        {
+            var view = new GameObject("AdmobDebugView");
+            view.SetActive(false);
+            var debugView = view.AddComponent<AdmobDebugView>();
+            var lines = new[] { new GameObject("Line1").AddComponent<UnityEngine.UI.Text>(), new GameObject("Line2").AddComponent<UnityEngine.UI.Text>() };
+            typeof(AdmobDebugView).GetField("textFields", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(debugView, lines);
+            var events = new GameObject("AdmobDebugEvents");
+            events.SetActive(false);
+            view.SetActive(true);
+            events.AddComponent<AdmobDebugEvents>().HandleOnAdLoadedInterstitial(null, EventArgs.Empty);
+            Engine.Run(0.1f);
+            UnityEngine.Object.Destroy(events);
+            foreach (var line in lines) UnityEngine.Object.Destroy(line.gameObject);
+
+            Assert.Equal("interstitial Loaded", lines[0].text);
+        }
     }
 }

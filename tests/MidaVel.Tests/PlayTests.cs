@@ -118,4 +118,43 @@ namespace MidaVel.Tests
             Assert.False((bool)run.StoredPlayer()["sound"]);
         }
     }
+
+    /// <summary>The start of a game and the transitions, on the game booted in this process.</summary>
+    [Collection("running game")]
+    public class PlayRulesTests
+    {
+        [Fact]
+        public void PlayTappedTwiceQuicklyStartsOneGame()
+        {
+            int starts = 0;
+            MidaVel.Plugin.Backend.NotificationCallback onStart = p => starts++;
+            MidaVel.Plugin.Backend.Notifications.Instance.Register("Request Start Game", onStart);
+            try
+            {
+                Assert.True(UnityEngine.Engine.Tap("PlayButton"));
+                UnityEngine.Engine.Tap("PlayButton");
+                UnityEngine.Engine.RunUntil(() => starts > 0, 10);
+                UnityEngine.Engine.Run(3);
+                Assert.Equal(1, starts);
+            }
+            finally
+            {
+                MidaVel.Plugin.Backend.Notifications.Instance.Unregister("Request Start Game", onStart);
+                LoadManager.Instance.GetScene("Splash", null);
+                UnityEngine.Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartGame>() != null, 10);
+            }
+        }
+
+        [Fact]
+        public void AFullTransitionFadesOutAndEndsShowingTheSceneAgain()
+        {
+            bool faded = false, ended = false;
+            Transition.Instance.StartTransition(0.2f, () => faded = true, () => ended = true);
+            UnityEngine.Engine.Run(1.5f);
+            var material = (UnityEngine.Material)typeof(Transition).GetField("shaderMat", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Transition.Instance);
+
+            Assert.True(faded && ended);
+            Assert.Equal(1f, material.GetFloat("_Transition"));
+        }
+    }
 }

@@ -181,5 +181,43 @@ namespace MidaVel.Tests
                 userToken.SetValue(IdentityBackend.Instance, had);
             }
         }
+
+        [Fact]
+        public void TheTutorialOpensAgainOnItsFirstSlideInPlaceWithItsButtonsWorking()
+        {
+            PopupUtility.OpenPopup("TutorialPopup");
+            Engine.Run(0.1f);
+            Assert.True(Engine.Tap("TutorialPopup/NextButton"));
+            Engine.Run(1);
+            Assert.True(Engine.Tap("TutorialPopup/NextButton"));
+            Engine.Run(0.1f);
+            Assert.True(Engine.Tap("TutorialPopup/CloseButton"));   // while the slide moves
+
+            PopupUtility.OpenPopup("TutorialPopup");
+            Engine.Run(0.1f);
+            var slide = (RectTransform)Object.FindObjectOfType<TutorialPopup>().transform.Find("Slides/Slide1");
+            Assert.Equal(Vector2.zero, slide.anchorMin);
+            Assert.Equal(Vector2.one, slide.anchorMax);
+            Assert.True(Engine.Tap("TutorialPopup/NextButton"));
+            Engine.Run(1);
+            Assert.Contains("Slide2", Engine.Screen());
+            Assert.True(Engine.Tap("TutorialPopup/CloseButton"));
+        }
+
+        [Fact]
+        public void AClosedWebViewNoLongerFollowsThePlayersPoints()
+        {
+            game.Server.Players[IdentityBackend.Instance.UserToken.Id] = MidaVel.Plugin.LitJson.JsonMapper.ToJson(BackendAdapter.Instance.GetPlayer());
+            PopupUtility.OpenPopup("WebViewPopup", new WebViewPopupVO { Url = "https://pages.example/a" });
+            Engine.Run(0.1f);
+            var label = Object.FindObjectOfType<WebViewPopup>().transform.Find("TopBar/VPDisplay/Label").GetComponent<TMPro.TextMeshProUGUI>();
+            Notifications.Instance.DispatchGameEvent(new PVBackendLogic.Events.DebugSetPlayerDataEvent { key = "vp", value = 11 });
+            Assert.Equal("11", label.text);
+            Assert.True(Engine.Tap("WebViewPopup/TopBar/CloseButton"));
+            Notifications.Instance.DispatchGameEvent(new PVBackendLogic.Events.DebugSetPlayerDataEvent { key = "vp", value = 12 });
+            Engine.Run(4.2f);
+
+            Assert.Equal("11", label.text);
+        }
     }
 }

@@ -2,7 +2,7 @@
  * Turns Google Mobile Ads events into calls on two listener sets: request listeners hear whether a
  * format became available, play listeners hear when an ad opens, rewards and closes. The
  * RegisterEvents methods hook one ad object each, and the dummy methods replay the same handler
- * sequences with no ad involved. Most handlers loop over a copy of the set, so a listener may
+ * sequences with no ad involved. The handlers loop over a copy of the set, so a listener may
  * unregister from inside its callback. Close notifications are passed on two frames late through a
  * coroutine started by AdService.StartCo.
  */
@@ -113,8 +113,7 @@ namespace SolleTo
         private void HandleOnAdLoadedInterstitial(object sender, EventArgs args)
         {
             Debug.Log("Interstitial loaded");
-            // Iterates the live set, not a copy as the other handlers do.
-            var tempListener = requestListeners;
+            var tempListener = new HashSet<IRequestCallback>(requestListeners);
             foreach (var listener in tempListener)
             {
                 listener.OnAdAvailable(AdFormat.Interstitial);
@@ -248,8 +247,7 @@ namespace SolleTo
         private void HandleRewardBasedVideoRewarded(object sender, Reward args)
         {
             Debug.Log("Rewarded video watched");
-            // Iterates the live set directly rather than a copy.
-            var tempListener = playerListeners;
+            var tempListener = new HashSet<IPlayCallback>(playerListeners);
             foreach (var listener in tempListener)
             {
                 listener.OnAdWatched(AdFormat.RewardedVideo);

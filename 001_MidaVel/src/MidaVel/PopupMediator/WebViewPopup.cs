@@ -40,6 +40,7 @@ namespace MidaVel.PopupMediator
 
         void OnDestroy()
         {
+            Notifications.Instance.Unregister("PlayerDataUpdated", OnPlayerUpdated);
             if (uniWebView)
                 Destroy(uniWebView);
         }
@@ -104,6 +105,7 @@ namespace MidaVel.PopupMediator
         {
             base.Hide();
             SetScreenRotation(false);
+            Notifications.Instance.Unregister("PlayerDataUpdated", OnPlayerUpdated);
 
             StopAllCoroutines();
             BackendAdapter.Instance.StartCoroutine(WaitToSync(4));
