@@ -66,6 +66,7 @@ public class MainApplication : MonoBehaviour
   {
     if (loaded) {
       action();
+      return;
     }
     listeners.Add(action);
   }

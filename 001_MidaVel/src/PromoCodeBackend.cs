@@ -86,6 +86,7 @@ public class PromoCodeBackend :MonoBehaviour
                 callback(true, www.responseCode, Encoding.UTF8.GetString(www.downloadHandler.data));
             }
         }
+        www.Dispose();
     }
 }
 

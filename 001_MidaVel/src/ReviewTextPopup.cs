@@ -30,9 +30,9 @@ public class ReviewTextPopup : Popup
     private void OnEnable()
     {
         Send.onClick.AddListener(Submit);
-        MessageField.onValueChanged.AddListener(_ => CheckButtonState());
-        emailField.onValueChanged.AddListener(_ => CheckButtonState());
-        nameField.onValueChanged.AddListener(_ => CheckButtonState());
+        MessageField.onValueChanged.AddListener(OnFieldChanged);
+        emailField.onValueChanged.AddListener(OnFieldChanged);
+        nameField.onValueChanged.AddListener(OnFieldChanged);
         availableActions[closeButton.uiAction] = o => ShutdownPopups();
         
     }
@@ -46,9 +46,14 @@ public class ReviewTextPopup : Popup
     private void OnDisable()
     {
         Send.onClick.RemoveListener(Submit);
-        MessageField.onValueChanged.RemoveListener(_ => CheckButtonState());
-        emailField.onValueChanged.AddListener(_ => CheckButtonState());
-        nameField.onValueChanged.AddListener(_ => CheckButtonState());
+        MessageField.onValueChanged.RemoveListener(OnFieldChanged);
+        emailField.onValueChanged.RemoveListener(OnFieldChanged);
+        nameField.onValueChanged.RemoveListener(OnFieldChanged);
+    }
+
+    private void OnFieldChanged(string value)
+    {
+        CheckButtonState();
     }
 
     private void Callback(bool success, long responseCode, string data)
@@ -59,7 +64,8 @@ public class ReviewTextPopup : Popup
         }
         else
         {
-            OnCloseClick();
+            // The form stays open with the message, so it can be sent again.
+            Debug.LogError("Ticket not sent, HTTP " + responseCode + ": " + data);
         }
     }
 

@@ -230,7 +230,8 @@ public class SoundManager : MonoBehaviour
             if (fadeTo != 0)
             {
                 PlayMusic(music, 0);
-                StartCoroutine(Fade(playingMusic[music], music, fadeTo, fadeDuration));
+                if (playingMusic.ContainsKey(music))
+                    StartCoroutine(Fade(playingMusic[music], music, fadeTo, fadeDuration));
             }
             else
             {
@@ -271,7 +272,7 @@ public class SoundManager : MonoBehaviour
         {
             foreach (string key in sourcesToDestroy)
             {
-                playingMusic[key].Stop();
+                soundPool.StopAudio(playingMusic[key]);
                 playingMusic.Remove(key);
             }
         }
@@ -290,7 +291,7 @@ public class SoundManager : MonoBehaviour
         {
             if (fadeDuration == 0)
             {
-                playingMusic[music].Stop();
+                soundPool.StopAudio(playingMusic[music]);
                 playingMusic.Remove(music);
             }
             else
@@ -368,7 +369,7 @@ public class SoundManager : MonoBehaviour
         source.volume = fadeTo;
         if (fadeTo == 0)
         {
-            source.Stop();
+            soundPool.StopAudio(source);
             playingMusic.Remove(name);
         }
     }

@@ -45,4 +45,11 @@ public class SoundPool : MonoBehaviour {
         source.UnPause();
         this.audioSources.Add(source);
     }
+
+    public void StopAudio(AudioSource source)
+    {
+        if (this.mutedSources.Remove(source))
+            this.audioSources.Add(source);
+        source.Stop();
+    }
 }

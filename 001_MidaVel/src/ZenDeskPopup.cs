@@ -88,7 +88,8 @@ public class ZendeskPopup : Popup<ZenDeskVO>
         }
         else
         {
-            OnCloseClick();
+            // The form stays open with the message, so it can be sent again.
+            Debug.LogError("Ticket not sent, HTTP " + responseCode + ": " + data);
         }
     }
 
