@@ -56,7 +56,7 @@ public class DailySpinPopup: Popup
 
     private void SpinClicked()
     {
-        if (BaseEvent.GetTime < BackendAdapter.Instance.GetPlayer().dailySpinTimestamp + SPIN_COOLDOWN)
+        if (BaseEvent.GetTime < BackendAdapter.Instance.GetPlayer().dailySpinTimestamp + BackendAdapter.Instance.GetGameSettings().timeBetweenSpins)
         {
             Debug.LogError("This popup shouldn't even be active at this point. Cancelling the player click.");
             return;

@@ -11,7 +11,7 @@ public class LetterCircle
 
 		for (int i = 0; i < numLetters; i++)
 		{
-			int angle = ((CIRCLE_ANGLE / numLetters) * i);
+			float angle = (((float)CIRCLE_ANGLE / numLetters) * i);
 			letterPositions[i] = center + (new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad)) * radius);
 		}
 

@@ -65,7 +65,7 @@ public class LevelCompletedLoggedInPopup : Popup<LevelCompletedLoggedInPopupVO>,
         {
             voucherAdUI.SetVoucherData(vo.voucherData, VoucherAdService.image);
             
-            adTitle.text = vo.voucherData.details.Find(v => v.language == "en").title;
+            adTitle.text = vo.voucherData.details.Find(v => v.language == "en")?.title;
             adPrice.text = vo.voucherData.price.ToString("N0");
         }
         else

@@ -28,9 +28,8 @@ public class VoucherAdUI : MonoBehaviour {
     {
         voucher = data;
         HeaderImage.sprite = image;
-        // data.details must hold an entry with language "en"; otherwise Find gives null and
-        // reading the title throws.
-        Title.text = data.details.Find(v => v.language == "en").title;
+        // Without an entry of language "en" in data.details the title is left empty.
+        Title.text = data.details.Find(v => v.language == "en")?.title;
         Price.text = data.price.ToString("N0");
 
         // A price equal to the player's points counts as affordable.

@@ -89,6 +89,19 @@ namespace MidaVel.Tests
             Assert.Contains("WebViewPopup", screens[4]);
             Assert.Single(Regex.Matches(run.Log, "Opening webview with url: https://www.voucher-portal.example/voucher/\\?id=\\d&"));
         }
+
+        [Fact]
+        public void AVoucherWithoutAnEnglishTitleStillShowsOnTheLevelCompletedCard()
+        {
+            using var run = Returning("email", new JObject());
+            lock (run.Server.Vouchers)
+                run.Server.Vouchers.ForEach(v => v.details[0].language = "da");
+            string[] screens = Screens(run.Play("wait 3", "tap PlayButton", "wait 3",
+                "drag Letter(Clone)#2 Letter(Clone)#3", "drag Letter(Clone)#1 Letter(Clone)#2 Letter(Clone)#3", "wait 4", "screen"));
+
+            Assert.Contains("LevelCompletedLoggedInPopup", screens[0]);
+            Assert.Matches("AdPrice  \"\\d+\"", screens[0]);
+        }
     }
 
     /// <summary>The ad services, the voucher feed and the voucher popups in the running game.</summary>

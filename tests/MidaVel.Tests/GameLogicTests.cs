@@ -101,5 +101,41 @@ namespace MidaVel.Tests
             Assert.Equal(13, Player.nextStarLevel);
             Assert.Equal(2, Player.currentSoup);
         }
+
+        [Fact]
+        public void HintsInOneGameAreAffordableOnlyWithTheCoinsNotYetSpent()
+        {
+            var inventory = new Inventory();
+            inventory.UpdateInventoryItem("coins", 30, false);
+            var economy = new GameEconomy(inventory, PrototypeLevel.PriceList);
+            economy.ConsumeItem(PlayHintCommand.HINT);
+            economy.ConsumeItem(PlayHintCommand.HINT);
+            Assert.Equal(0f, economy.GetCurrency("coins"));
+            Assert.False(economy.CanAffordItem(PlayHintCommand.HINT));
+        }
+
+        [Fact]
+        public void ARowShowsItsLettersOneByOneOrAllAtOnce()
+        {
+            var letter = new UnityEngine.GameObject("Letter");
+            var box = new UnityEngine.GameObject("Box");
+            var row = new UnityEngine.GameObject("Row").AddComponent<MidaVel.WordGame.Views.SolutionWordView>();
+            row.Init("KAT", letter, box);
+            row.AddLetter(1);
+            Assert.Equal(new[] { false, true, false }, row.letters.Select(l => l.activeSelf));
+            row.AddWord();
+            Assert.All(row.letters, l => Assert.True(l.activeSelf));
+            foreach (var o in new[] { letter, box, row.gameObject })
+                UnityEngine.Object.Destroy(o);
+        }
+
+        [Fact]
+        public void AReleaseInTheFrameOfTheLastPointHasSpeedZeroNotNaN()
+        {
+            var action = new MidaVel.GameTemplate.Interaction.InputAction(MidaVel.GameTemplate.Interaction.InputType.Mouse);
+            action.points.AddRange(new[] { UnityEngine.Vector3.zero, UnityEngine.Vector3.right, UnityEngine.Vector3.right });
+            action.timestamps.AddRange(new[] { 1f, 1.5f, 1.5f });
+            Assert.Equal(0f, action.GetSpeed());
+        }
     }
 }

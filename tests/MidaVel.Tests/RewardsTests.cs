@@ -143,5 +143,31 @@ namespace MidaVel.Tests
             Assert.Equal(1234, Player.inviteTimestamp);
             Assert.Equal(coins + 50, Player.inventory.GetCount("coins"));
         }
+
+        [Fact]
+        public void TheWheelSpinsOnceTheSettingsIntervalHasPassed()
+        {
+            var settings = BackendAdapter.Instance.GetGameSettings();
+            long interval = settings.timeBetweenSpins;
+            int spins = 0;
+            NotificationCallback onSpin = p => spins++;
+            Notifications.Instance.Register("Daily Spin Button Clicked", onSpin);
+            try
+            {
+                settings.timeBetweenSpins = 3600;
+                Send(new DebugSetPlayerDataEvent { key = "dailySpinTimestamp", value = BaseEvent.GetTime - 7200 });
+                Notifications.Instance.Dispatch("OpenPopup", new MidaVel.PopupMediator.OpenPopupParameters { PopupName = "DailySpinPopup" });
+                Engine.Run(1);
+                Assert.True(Engine.Tap("DailySpinPopup/SpinButton"));
+                Engine.Run(12);
+            }
+            finally
+            {
+                Notifications.Instance.Unregister("Daily Spin Button Clicked", onSpin);
+                settings.timeBetweenSpins = interval;
+            }
+            Assert.Equal(1, spins);
+            Assert.DoesNotContain("DailySpinPopup", Engine.Screen());
+        }
     }
 }

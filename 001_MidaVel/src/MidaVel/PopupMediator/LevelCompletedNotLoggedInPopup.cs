@@ -57,7 +57,7 @@ namespace MidaVel.PopupMediator
 			{
 				voucherAdUI.SetVoucherData(vo.voucherData, VoucherAdService.image);
             
-				adTitle.text = vo.voucherData.details.Find(v => v.language == "en").title;
+				adTitle.text = vo.voucherData.details.Find(v => v.language == "en")?.title;
 				adPrice.text = vo.voucherData.price.ToString("N0");
 			}
 			else

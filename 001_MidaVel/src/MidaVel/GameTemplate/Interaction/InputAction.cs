@@ -96,7 +96,8 @@ namespace MidaVel.GameTemplate.Interaction
 
 		public float GetSpeed()
 		{
-			return GetSegmentDistance() / Mathf.Abs(timestamps[timestamps.Count - 2] - timestamps[timestamps.Count - 1]);
+			float time = Mathf.Abs(timestamps[timestamps.Count - 2] - timestamps[timestamps.Count - 1]);
+			return time > 0f ? GetSegmentDistance() / time : 0f;
 		}
 
 		public float GetSpeed(int segments)

@@ -47,7 +47,7 @@ namespace MidaVel.WordGame.Gamelogic {
 
         public bool CanAffordItem(string currencyID)
         {
-            return GetPrice(currencyID) <= inventory.GetCount("coins");
+            return GetPrice(currencyID) <= GetCurrency("coins");
         }
 
         public int GetPrice(string currencyID)

@@ -20,6 +20,10 @@ namespace MidaVel.WordGame.Views
 		{
 			Notifications.Instance.Unregister("On New Game", OnNewGame);
 			Notifications.Instance.Unregister("Game Is Over", GameOver);
+		}
+
+		private void OnDestroy()
+		{
 			Notifications.Instance.Unregister("On Interaction", OnInteraction);
 		}
 

@@ -126,8 +126,11 @@ namespace MidaVel.WordGame.Views
                 pos.x = startPos.x + Mathf.Sin((Time.time + offsetX) * 0.3f) * 0.1f;
                 transform.position = pos;
 
-                rot.eulerAngles = new Vector3(0, 0, Mathf.Sin((Time.time + offsetRot) * rotSpeed) * 10);
-                transform.rotation = rot;
+                if (canIdleRotate)
+                {
+                    rot.eulerAngles = new Vector3(0, 0, Mathf.Sin((Time.time + offsetRot) * rotSpeed) * 10);
+                    transform.rotation = rot;
+                }
 
                 yield return null;
             }

@@ -12,12 +12,14 @@ namespace MidaVel.WordGame.Views
         {
             this.word = word;
             var l = word.Length;
+            letters = new GameObject[l];
 
             for (int i = 0; i < l; i++)
             {
                 GameObject background = Instantiate(letterBGPrefab, this.transform);
                 GameObject letter = Instantiate(letterPrefab, background.transform);
                 letter.SetActive(false);
+                letters[i] = letter;
             }
         }
 
