@@ -64,7 +64,7 @@ public class DailySpinPopup: Popup
 
         perAnimator.SetTrigger("StartSpin");
 
-        Singleton<OneSignalController>.Instance.PostNotification(new OneSignalController.PushNotification("ONESIGNAL_TEMPLATE_ID"), SPIN_COOLDOWN);
+        Singleton<OneSignalController>.Instance.PostNotification(new OneSignalController.PushNotification("ONESIGNAL_TEMPLATE_ID"), (int)BackendAdapter.Instance.GetGameSettings().timeBetweenSpins);
 
         Notifications.Instance.Dispatch("Daily Spin Button Clicked", null);
 
