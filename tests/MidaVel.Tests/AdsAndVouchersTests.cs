@@ -100,7 +100,7 @@ namespace MidaVel.Tests
                 "drag Letter(Clone)#2 Letter(Clone)#3", "drag Letter(Clone)#1 Letter(Clone)#2 Letter(Clone)#3", "wait 4", "screen"));
 
             Assert.Contains("LevelCompletedLoggedInPopup", screens[0]);
-            Assert.Matches("AdPrice  \"\\d+\"", screens[0]);
+            Assert.Matches("AdPrice  \"[\\d,]+\"", screens[0]);
         }
     }
 
