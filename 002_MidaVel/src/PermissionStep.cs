@@ -80,7 +80,7 @@ public class PermissionStep : MonoBehaviour
 
         SetNeedSign();
 
-        toggleAll.isOn = false;
+        toggleAll.isOn = !toggles.Exists(t => !t.isOn);
         if (acceptButton != null)
             acceptButton.interactable = false;
         SetConsent();

@@ -141,5 +141,59 @@ namespace MidaVel.Tests
             public void GiveConsent(Permission permission, Action callback) { throw new NotSupportedException(); }
             public void SubmitNewPassword(string email, string password, Action<bool> callback) { throw new NotSupportedException(); }
         }
+
+        [Fact]
+        public void TheAgeErrorGoesWhenTheBirthdayIsChangedTo16YearsAgoOrMore()
+        {
+            using var run = new GameRun();
+            AddAccount(run, name: null);
+            string screen = run.Play(Login.Concat(new[] { "type PasswordInput hemmelig", "tap SubmitButton", "wait 1", "type FirstName Ung", "type Surname Person",
+                "type Day 1", "type Month 1", "type Year " + (DateTime.Now.Year - 15), "tap SubmitButton", "screen", "type Year 1990", "screen" }).ToArray());
+            int second = screen.LastIndexOf("Splash (scene)");
+            Assert.Contains("AgeError", screen.Substring(0, second));
+            Assert.DoesNotContain("AgeError", screen.Substring(second));
+        }
+
+        [Fact]
+        public void AFailedPasswordRecoveryShowsAnErrorAndTheCodeCanBeAskedForAgain()
+        {
+            using var run = new GameRun();
+            AddAccount(run);
+            string screen = run.Play(Login.Concat(new[] { "tap ForgotPasswordButton", "type EmailInput ukendt@mail.dk", "tap SubmitButton", "wait 1", "screen",
+                "type EmailInput bo@mail.dk", "tap SubmitButton", "wait 1", "screen" }).ToArray());
+            int second = screen.LastIndexOf("Splash (scene)");
+            Assert.Contains("EnterValidEmail", screen.Substring(0, second));
+            Assert.Contains("SubmitButton [button]  \"Send kode\"", screen.Substring(0, second));
+            Assert.True(run.Server.RecoveryCodes.ContainsKey("bo@mail.dk"));
+            Assert.Contains("Vi har sendt en kode til bo@mail.dk", screen.Substring(second));
+        }
+
+        [Fact]
+        public void AFailedFacebookProfileFetchReportsTheFacebookLoginError()
+        {
+            var seen = new List<string>();
+            var controller = new SignupController(s => seen.Add(s.ToString()), e => seen.Add(e.ToString()), new FacebookWithoutProfile(), SignupController.FlowState.Intro);
+            controller.Begin(attemptFBLogin: true);
+            controller.ConnectwithFacebook();
+            Assert.Equal(new[] { "Facebook", "FacebookLoginFailed" }, seen);
+        }
+
+        /// <summary>A sign-in server whose Facebook log-in succeeds while the Graph profile request fails.</summary>
+        sealed class FacebookWithoutProfile : IIdentity
+        {
+            public void DoesUserExist(string email, Action<SigninOrCreateResults> callback) { throw new NotSupportedException(); }
+            public void CreateUser(string email, string password, CreateUserResult callback) { throw new NotSupportedException(); }
+            public void RecoverPassword(string email, Action<bool> callback) { throw new NotSupportedException(); }
+            public void Login(string email, string password, Action<bool> callback) { throw new NotSupportedException(); }
+            public void CheckMissingUserData(UserProfile profile, HasMissingUserDataResult callback) { throw new NotSupportedException(); }
+            public void GetProfileData(Action<UserProfile> callback) { throw new NotSupportedException(); }
+            public void SetProfileData(UserProfile profile, Action callback) { throw new NotSupportedException(); }
+            public void VerifyForgotPasswordCode(string code, string email, Action<bool> callback) { throw new NotSupportedException(); }
+            public void ConnectWithFacebook(ConnectedToFacebook callback) { callback(true, true, string.Empty); }
+            public void GetFacebookProfileData(GotProfileData callback) { callback(false, null, "Graph request failed"); }
+            public void HasTermsBeenUpdated(HasTermsBeenUpdatedResult callback) { throw new NotSupportedException(); }
+            public void GiveConsent(Permission permission, Action callback) { throw new NotSupportedException(); }
+            public void SubmitNewPassword(string email, string password, Action<bool> callback) { throw new NotSupportedException(); }
+        }
     }
 }

@@ -126,5 +126,138 @@ namespace MidaVel.Tests
             levels.Load(false);
             Assert.Equal(order, Enumerable.Range(0, 20).Select(i => levels.GetLevel(i).words[0]));
         }
+
+        [Fact]
+        public void ASyncAskedForWhileOneRunsIsRefusedUntilTheRunningOneEnds()
+        {
+            Engine.Run(0.5f);
+            var backend = Object.FindObjectOfType<PVBackend>();
+            var results = new List<EventsSendErrorID>();
+            backend.SendEventsToServer(e => results.Add(e));
+            backend.SendEventsToServer(e => results.Add(e));
+            backend.SendEventsToServer(e => results.Add(e));
+            Engine.RunUntil(() => results.Count == 3, 10);
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { EventsSendErrorID.SendInProgress, EventsSendErrorID.SendInProgress, EventsSendErrorID.OK }, results);
+        }
+
+        [Fact]
+        public void APostWaitsTheConfiguredTimeAndATimeoutIsReportedOnce()
+        {
+            var backend = Object.FindObjectOfType<PVBackend>();
+            var answers = new List<(bool, long)>();
+            using (var slow = new SlowServer(2000, 200, "[]"))
+            {
+                backend.HttpPostJSON(slow.Url + "/app/sync", "[]", (err, code, body) => answers.Add((err, code)));
+                Engine.RunUntil(() => answers.Count > 0, 20);
+            }
+            Assert.Equal(new[] { (false, 200L) }, answers);
+
+            answers.Clear();
+            int timeout = PVSettings.NetworkTimeout;
+            PVSettings.NetworkTimeout = 1;
+            try
+            {
+                using var silent = new SlowServer(System.Threading.Timeout.Infinite, 200, "[]");
+                backend.HttpPostJSON(silent.Url + "/app/sync", "[]", (err, code, body) => answers.Add((err, code)));
+                Engine.RunUntil(() => answers.Count > 0, 20);
+                Engine.Run(0.5f);
+            }
+            finally { PVSettings.NetworkTimeout = timeout; }
+            Assert.Equal(new[] { (true, 408L) }, answers);
+        }
+
+        [Fact]
+        public void AServerErrorOnTheTokenRefreshKeepsTheStoredToken()
+        {
+            Engine.Run(0.5f);
+            var identity = MidaVel.Plugin.IdentityBackend.Instance;
+            string token = identity.AuthToken;
+            bool done = false;
+            string server = System.Environment.GetEnvironmentVariable("MIDAVEL_SERVER");
+            using (var failing = new SlowServer(0, 500, "{}", game.Server.IssueToken("another-device", "device")))
+            {
+                System.Environment.SetEnvironmentVariable("MIDAVEL_SERVER", failing.Url);
+                try
+                {
+                    identity.StartCoroutine(Then(identity.Initialize(), () => done = true));
+                    Engine.RunUntil(() => done, 10);
+                }
+                finally { System.Environment.SetEnvironmentVariable("MIDAVEL_SERVER", server); }
+            }
+            Engine.Run(0.5f);
+            Assert.True(done);
+            Assert.Equal(token, identity.AuthToken);
+        }
+
+        static System.Collections.IEnumerator Then(System.Collections.IEnumerator first, System.Action then)
+        {
+            yield return first;
+            then();
+        }
+
+        /// <summary>
+        /// An HTTP server on 127.0.0.1 that answers every request after a delay (Timeout.Infinite: never), a token
+        /// refresh with the status and other requests with 200 and the login answer when one is given.
+        /// </summary>
+        sealed class SlowServer : System.IDisposable
+        {
+            readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            readonly System.Threading.CancellationTokenSource stop = new System.Threading.CancellationTokenSource();
+            public string Url => "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+
+            public SlowServer(int delay, int status, string body, string login = null)
+            {
+                listener.Start();
+                System.Threading.Tasks.Task.Run(async () =>
+                {
+                    while (!stop.IsCancellationRequested)
+                    {
+                        System.Net.Sockets.TcpClient client;
+                        try { client = await listener.AcceptTcpClientAsync(stop.Token); }
+                        catch (System.Exception) { return; }
+                        _ = System.Threading.Tasks.Task.Run(async () =>
+                        {
+                            using (client)
+                            {
+                                try
+                                {
+                                    string request = await ReadRequest(client.GetStream());
+                                    await System.Threading.Tasks.Task.Delay(delay, stop.Token);
+                                    bool isLogin = login != null && !request.StartsWith("POST /token/refresh");
+                                    string text = isLogin ? login : body;
+                                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("HTTP/1.1 " + (isLogin ? 200 : status) + " Answer\r\nContent-Length: "
+                                        + System.Text.Encoding.UTF8.GetByteCount(text) + "\r\nConnection: close\r\n\r\n" + text);
+                                    await client.GetStream().WriteAsync(answer, 0, answer.Length);
+                                }
+                                catch (System.Exception) { }
+                            }
+                        });
+                    }
+                });
+            }
+
+            static async System.Threading.Tasks.Task<string> ReadRequest(System.Net.Sockets.NetworkStream stream)
+            {
+                var read = new System.Text.StringBuilder();
+                var buffer = new byte[8192];
+                int headerEnd, length = 0;
+                while ((headerEnd = read.ToString().IndexOf("\r\n\r\n")) < 0 || read.Length < headerEnd + 4 + length)
+                {
+                    int n = await stream.ReadAsync(buffer, 0, buffer.Length);
+                    if (n == 0) break;
+                    read.Append(System.Text.Encoding.ASCII.GetString(buffer, 0, n));
+                    var match = System.Text.RegularExpressions.Regex.Match(read.ToString(), @"Content-Length: *(\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (match.Success) length = int.Parse(match.Groups[1].Value);
+                }
+                return read.ToString();
+            }
+
+            public void Dispose()
+            {
+                stop.Cancel();
+                listener.Stop();
+            }
+        }
     }
 }

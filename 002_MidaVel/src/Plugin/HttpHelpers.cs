@@ -41,6 +41,7 @@ namespace MidaVel.Plugin
             {
                 callback.Invoke(true, www.responseCode, Encoding.UTF8.GetString(www.downloadHandler.data));
             }
+            www.Dispose();
         }
         public static IEnumerator PostCo(string url, string jsonStr, HttpCallback callback, bool doNotUseToken = false)
         {

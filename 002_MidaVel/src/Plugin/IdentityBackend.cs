@@ -138,6 +138,7 @@ namespace MidaVel.Plugin
 				else if (Application.internetReachability != NetworkReachability.NotReachable)
 				{
 					bool tokenRefreshSuceeded = false;
+					bool tokenRejected = false;
 					yield return HttpHelpers.PostCo(URL_REFRESH_TOKEN, "{}", (success, rc, data) =>
 					{
 						if (success)
@@ -149,15 +150,21 @@ namespace MidaVel.Plugin
 						}
 						else
 						{
+							tokenRejected = rc >= 400 && rc < 500 && rc != 408;
 							PVLog.LogError("Refreshing token failed. " + rc + " " + data);
 						}
 					});
 
-					if (!tokenRefreshSuceeded)
+					if (!tokenRefreshSuceeded && tokenRejected)
 					{
 						// The token is invalid and we need to get a new device token. This is highly unlikely to happen.
 						yield return CreateDeviceToken();
 						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.TokenExpired);
+					}
+					else if (!tokenRefreshSuceeded)
+					{
+						// A server error or timeout: keep the token, as when offline.
+						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.IdentityLoaded, UserToken);
 					}
 				}
 				else
@@ -330,8 +337,8 @@ namespace MidaVel.Plugin
 			StartCoroutine(HttpHelpers.PutCo(url, data, (success, r, d) =>
 			{
 				HttpHelpers.LogResponseError("Set user profile", success, r, d);
+				callback();
 			}));
-			callback();
 		}
 
 		public void RecoverPassword(string email, Action<bool> callback)
@@ -382,7 +389,8 @@ namespace MidaVel.Plugin
 
 				if (s)
 				{
-					TestAndStoreToken(IdentityBackend.NotificationIds.IdentityCreated, d);
+					if (!TestAndStoreToken(IdentityBackend.NotificationIds.IdentityCreated, d))
+						result = CreateUserResults.Error;
 				}
 				else
 				{
@@ -492,6 +500,11 @@ namespace MidaVel.Plugin
 		{
 			FB.API("/me?fields=birthday,gender,name", HttpMethod.GET, (GraphResult result) =>
 			{
+				if (result.Error != null)
+				{
+					callback(false, null, result.Error);
+					return;
+				}
 				UserProfile profile = new UserProfile();
 				string birthday;
 				int gender = -1;

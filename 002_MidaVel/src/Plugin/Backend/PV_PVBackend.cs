@@ -677,7 +677,8 @@ namespace MidaVel.Plugin.Backend
             EventsSendErrorID statusCode = EventsSendErrorID.OK;
 
             //Dont start a send if already in progress.
-            if (pvEventsSendInProgress)
+            var sendAlreadyInProgress = pvEventsSendInProgress;
+            if (sendAlreadyInProgress)
             {
                 statusCode = EventsSendErrorID.SendInProgress;
             }
@@ -694,7 +695,7 @@ namespace MidaVel.Plugin.Backend
             if(statusCode != EventsSendErrorID.OK)
             {
                 syncLogger.Append(ResponseLog.SyncAction.SYNC_PROGRESS, true, statusCode.ToString());
-                pvEventsSendInProgress = false;
+                pvEventsSendInProgress = sendAlreadyInProgress; //a rejected call leaves the running send in progress
                 callback(statusCode);
                 return;
             }
@@ -734,7 +735,7 @@ namespace MidaVel.Plugin.Backend
                     else if(responseCode == (long)HttpStatusCode.Conflict)
                         statusCode = EventsSendErrorID.ServerDevicesMutualConflict;
                     else if (responseCode == (long)HttpStatusCode.InternalServerError)
-                    {}
+                    { statusCode = EventsSendErrorID.ServerError; }
                     else
                         statusCode = EventsSendErrorID.ServerError;
                     
@@ -928,7 +929,7 @@ namespace MidaVel.Plugin.Backend
             #endregion
             www.SetRequestHeader("X-Time", BaseEvent.GetTime.ToString());
             www.SetRequestHeader("Game-Info", gameVersion.ToString());
-            www.timeout = (postBody.Length / 8192)+1;
+            www.timeout += (postBody.Length / 8192)+1;
             yield return www.SendWebRequest();
             if (www.isDone)
             {                
@@ -936,7 +937,7 @@ namespace MidaVel.Plugin.Backend
                 {
                     callback(true, (long)HttpStatusCode.RequestTimeout, "TIMEOUT ERROR: " + www.error);
                 }
-                if (www.isNetworkError)
+                else if (www.isNetworkError)
                 {
                     //www.error == "Error: Unable to connect to " + url ... if no connection
                     callback(true, www.responseCode == 0 ? (long)HttpStatusCode.RequestTimeout: www.responseCode, "ERROR: " + www.error);

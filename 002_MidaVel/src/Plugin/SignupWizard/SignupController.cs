@@ -132,9 +132,14 @@ namespace MidaVel.Plugin.SignupWizard
                 throw new InvalidOperationException("We are not in the ForgotPassword state right now.");
             }
 
+            this.email = email;
+
             model.RecoverPassword(email, (succes) =>
             {
-                flowState = FlowState.ForgotPasswordConfirmCode;
+                if (succes)
+                    flowState = FlowState.ForgotPasswordConfirmCode;
+                else
+                    OnError(ErrorCode.RecoverPasswordRequestFailed);
             });
         }
 
@@ -390,6 +395,7 @@ namespace MidaVel.Plugin.SignupWizard
                                                                                   else
                                                                                   {
                                                                                       UnityEngine.Debug.Log(e);
+                                                                                      OnError(SignupController.ErrorCode.FacebookLoginFailed);
                                                                                   }
                                                                               });
                                           }

@@ -82,6 +82,7 @@ namespace MidaVel.Plugin.SignupWizard
             codeInput.text = string.Empty;
             submitButton.gameObject.SetActive(true);
             submitButtonDisabled.gameObject.SetActive(false);
+            OnOpened();
         }
     }
 }

@@ -16,9 +16,7 @@ namespace MidaVel.Plugin.SignupWizard
             submitButtonFirst.onClick.AddListener(SubmitEmail);
             cancelButtonFirst.onClick.AddListener(gotoPasswordPanel);
 
-            emailInput.onValueChanged.AddListener(_ => {
-                CheckButtonState();
-            });
+            emailInput.onValueChanged.AddListener(OnEmailChanged);
             string em = Backend.PVStorage.GetString("PVSignup.email", string.Empty);
             emailInput.text = em;
         }
@@ -27,9 +25,7 @@ namespace MidaVel.Plugin.SignupWizard
         {
             submitButtonFirst.onClick.RemoveListener(SubmitEmail);
             cancelButtonFirst.onClick.RemoveListener(gotoPasswordPanel);
-            emailInput.onValueChanged.RemoveListener(_ => {
-                CheckButtonState();
-            });
+            emailInput.onValueChanged.RemoveListener(OnEmailChanged);
         }
 
         private void SubmitEmail()
@@ -44,6 +40,11 @@ namespace MidaVel.Plugin.SignupWizard
             cancelButtonFirst.interactable = false;
         }
         
+        private void OnEmailChanged(string _)
+        {
+            CheckButtonState();
+        }
+
         private void CheckButtonState()
         {
             submitButtonFirst.interactable = IsFormValid();
@@ -72,6 +73,8 @@ namespace MidaVel.Plugin.SignupWizard
         public override void ShowError(SignupController.ErrorCode errorCode)
         {
             Debug.Log(errorCode);
+            emailValidationText.SetActive(true);
+            submitButtonFirst.interactable = true;
         }
     }
 }

@@ -12,9 +12,14 @@ namespace MidaVel.Plugin.SignupWizard
         [SerializeField] private Button cancelButton              = default;
         [SerializeField] private GameObject invalidCode = default;
         [SerializeField] private TextMeshProUGUI          text = default;
+        private string textTemplate;
         
         private void Awake()
         {
+            if (text != null)
+            {
+                textTemplate = text.text;
+            }
             submitButton.onClick.AddListener(OnSubmitClick);
             cancelButton.onClick.AddListener(OnCancelClick);
             codeInput.onValueChanged.AddListener(OnCodeChanged);
@@ -28,7 +33,7 @@ namespace MidaVel.Plugin.SignupWizard
             submitButtonDisabled.gameObject.SetActive(true);
             if (text != null && controller != null)
             {
-                text.text = string.Format(text.text, controller.email);
+                text.text = string.Format(textTemplate, controller.email);
             }
         }
 
@@ -36,7 +41,7 @@ namespace MidaVel.Plugin.SignupWizard
         {
             if (text != null)
             {
-                text.text = string.Format(text.text, controller.email);
+                text.text = string.Format(textTemplate, controller.email);
             }
         }
 
@@ -71,7 +76,7 @@ namespace MidaVel.Plugin.SignupWizard
         {
             invalidCode.SetActive(true);
             codeInput.text = string.Empty;
-            submitButton.gameObject.SetActive(true);
+            submitButton.gameObject.SetActive(false);
             submitButtonDisabled.gameObject.SetActive(true);
         }
     }

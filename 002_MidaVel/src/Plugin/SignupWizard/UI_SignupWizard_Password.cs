@@ -155,7 +155,7 @@ namespace MidaVel.Plugin.SignupWizard
                 }
                 if (passwordTooShort)
                 {
-                    passwordTooShort.SetActive(true);
+                    passwordTooShort.SetActive(false);
                     wrongPassword.SetActive(true);
                 }
             }

@@ -57,6 +57,8 @@ namespace MidaVel.Plugin.SignupWizard
             else
             {
                 print("sms didn't get sent. something went bad :(");
+                phoneSubmit.interactable = true;
+                phoneInput.interactable = true;
             }
         }
 

@@ -139,7 +139,7 @@ namespace MidaVel.Plugin.SignupWizard
 
     void ValidateBithdayForInput()
     {
-        if (AgeValid.gameObject.activeSelf) AgeValid.gameObject.SetActive(ValidAge);
+        if (AgeValid.gameObject.activeSelf) AgeValid.gameObject.SetActive(!ValidAge);
     }
 
         public override void OnOpened()
@@ -244,8 +244,7 @@ namespace MidaVel.Plugin.SignupWizard
                 DateTime userBirthday;
             if( GetBirthDate(out userBirthday))
             {
-                double age = (DateTime.Now - userBirthday).TotalDays / 365;
-                if (age >= 16)
+                if (userBirthday.AddYears(16) <= DateTime.Now)
                 {
                     return true;      
                 }

@@ -63,6 +63,7 @@ public class ZenDeskHTTP : MonoBehaviour
                 callback(true, www.responseCode, System.Text.Encoding.UTF8.GetString(www.downloadHandler.data));
             }
         }
+        www.Dispose();
     }
 }
 }

@@ -44,6 +44,7 @@ namespace MidaVel.Plugin.ZenDesk
             Dictionary<string, object> commentDictionary = new Dictionary<string, object>();
             Dictionary<string, object> requesterDictionary = new Dictionary<string, object>();
 
+            object[] fieldsWithoutSystemInfo = customFieldsArray;
             AddCustomField(CUSTOM_FIELD_SYSTEM_INFO, GetSystemInfo());
 
             requestDictionary.Add(TICKET_TITLE, ticketDictionary);
@@ -56,6 +57,7 @@ namespace MidaVel.Plugin.ZenDesk
             requesterDictionary.Add(EMAIL_TITLE, email);
 
             object jsonString = JsonMapper.ToJson(requestDictionary);
+            customFieldsArray = fieldsWithoutSystemInfo;
             return jsonString.ToString();
         }
 
