@@ -123,7 +123,7 @@ namespace MidaVel.Tests
         }
 
         /// <summary>A sign-in server that only answers whether an e-mail is known.</summary>
-        sealed class EmailCheck : IIdentity
+        class EmailCheck : IIdentity
         {
             readonly SigninOrCreateResults result;
             public EmailCheck(SigninOrCreateResults result) { this.result = result; }
@@ -179,21 +179,11 @@ namespace MidaVel.Tests
         }
 
         /// <summary>A sign-in server whose Facebook log-in succeeds while the Graph profile request fails.</summary>
-        sealed class FacebookWithoutProfile : IIdentity
+        sealed class FacebookWithoutProfile : EmailCheck, IIdentity
         {
-            public void DoesUserExist(string email, Action<SigninOrCreateResults> callback) { throw new NotSupportedException(); }
-            public void CreateUser(string email, string password, CreateUserResult callback) { throw new NotSupportedException(); }
-            public void RecoverPassword(string email, Action<bool> callback) { throw new NotSupportedException(); }
-            public void Login(string email, string password, Action<bool> callback) { throw new NotSupportedException(); }
-            public void CheckMissingUserData(UserProfile profile, HasMissingUserDataResult callback) { throw new NotSupportedException(); }
-            public void GetProfileData(Action<UserProfile> callback) { throw new NotSupportedException(); }
-            public void SetProfileData(UserProfile profile, Action callback) { throw new NotSupportedException(); }
-            public void VerifyForgotPasswordCode(string code, string email, Action<bool> callback) { throw new NotSupportedException(); }
-            public void ConnectWithFacebook(ConnectedToFacebook callback) { callback(true, true, string.Empty); }
-            public void GetFacebookProfileData(GotProfileData callback) { callback(false, null, "Graph request failed"); }
-            public void HasTermsBeenUpdated(HasTermsBeenUpdatedResult callback) { throw new NotSupportedException(); }
-            public void GiveConsent(Permission permission, Action callback) { throw new NotSupportedException(); }
-            public void SubmitNewPassword(string email, string password, Action<bool> callback) { throw new NotSupportedException(); }
+            public FacebookWithoutProfile() : base(SigninOrCreateResults.SignUp) { }
+            public new void ConnectWithFacebook(ConnectedToFacebook callback) { callback(true, true, string.Empty); }
+            public new void GetFacebookProfileData(GotProfileData callback) { callback(false, null, "Graph request failed"); }
         }
     }
 }
