@@ -1,5 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using MidaVel.Plugin.Backend;
 using MidaVel.WordGame.Gamelogic;
 using UnityEngine;
@@ -158,7 +164,7 @@ namespace MidaVel.Tests
             PVSettings.NetworkTimeout = 1;
             try
             {
-                using var silent = new SlowServer(System.Threading.Timeout.Infinite, 200, "[]");
+                using var silent = new SlowServer(Timeout.Infinite, 200, "[]");
                 backend.HttpPostJSON(silent.Url + "/app/sync", "[]", (err, code, body) => answers.Add((err, code)));
                 Engine.RunUntil(() => answers.Count > 0, 20);
                 Engine.Run(0.5f);
@@ -202,32 +208,32 @@ namespace MidaVel.Tests
         /// </summary>
         sealed class SlowServer : System.IDisposable
         {
-            readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            readonly System.Threading.CancellationTokenSource stop = new System.Threading.CancellationTokenSource();
-            public string Url => "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly CancellationTokenSource stop = new CancellationTokenSource();
+            public string Url => "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
 
             public SlowServer(int delay, int status, string body, string login = null)
             {
                 listener.Start();
-                System.Threading.Tasks.Task.Run(async () =>
+                Task.Run(async () =>
                 {
                     while (!stop.IsCancellationRequested)
                     {
-                        System.Net.Sockets.TcpClient client;
+                        TcpClient client;
                         try { client = await listener.AcceptTcpClientAsync(stop.Token); }
                         catch (System.Exception) { return; }
-                        _ = System.Threading.Tasks.Task.Run(async () =>
+                        _ = Task.Run(async () =>
                         {
                             using (client)
                             {
                                 try
                                 {
                                     string request = await ReadRequest(client.GetStream());
-                                    await System.Threading.Tasks.Task.Delay(delay, stop.Token);
+                                    await Task.Delay(delay, stop.Token);
                                     bool isLogin = login != null && !request.StartsWith("POST /token/refresh");
                                     string text = isLogin ? login : body;
-                                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("HTTP/1.1 " + (isLogin ? 200 : status) + " Answer\r\nContent-Length: "
-                                        + System.Text.Encoding.UTF8.GetByteCount(text) + "\r\nConnection: close\r\n\r\n" + text);
+                                    byte[] answer = Encoding.UTF8.GetBytes("HTTP/1.1 " + (isLogin ? 200 : status) + " Answer\r\nContent-Length: "
+                                        + Encoding.UTF8.GetByteCount(text) + "\r\nConnection: close\r\n\r\n" + text);
                                     await client.GetStream().WriteAsync(answer, 0, answer.Length);
                                 }
                                 catch (System.Exception) { }
@@ -237,17 +243,17 @@ namespace MidaVel.Tests
                 });
             }
 
-            static async System.Threading.Tasks.Task<string> ReadRequest(System.Net.Sockets.NetworkStream stream)
+            static async Task<string> ReadRequest(NetworkStream stream)
             {
-                var read = new System.Text.StringBuilder();
+                var read = new StringBuilder();
                 var buffer = new byte[8192];
                 int headerEnd, length = 0;
                 while ((headerEnd = read.ToString().IndexOf("\r\n\r\n")) < 0 || read.Length < headerEnd + 4 + length)
                 {
                     int n = await stream.ReadAsync(buffer, 0, buffer.Length);
                     if (n == 0) break;
-                    read.Append(System.Text.Encoding.ASCII.GetString(buffer, 0, n));
-                    var match = System.Text.RegularExpressions.Regex.Match(read.ToString(), @"Content-Length: *(\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    read.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                    var match = Regex.Match(read.ToString(), @"Content-Length: *(\d+)", RegexOptions.IgnoreCase);
                     if (match.Success) length = int.Parse(match.Groups[1].Value);
                 }
                 return read.ToString();
