@@ -650,10 +650,11 @@ namespace MidaVel.Plugin.Backend
                 {
                     var isnewFile = !File.Exists(mapEventsLogFile[pvEventsActiveLogFile]);
                     var jstr = (isnewFile ? "[" : string.Empty) ;
-                    StreamWriter sw = new StreamWriter(mapEventsLogFile[pvEventsActiveLogFile], !isnewFile);
-                    GameEventWrapper wrap = new GameEventWrapper(evt, gameVersion.EventVersion, Time);
-                    sw.Write(jstr + JsonMapper.ToJson(wrap) + ",");
-                    sw.Close();
+                    using (StreamWriter sw = new StreamWriter(mapEventsLogFile[pvEventsActiveLogFile], !isnewFile))
+                    {
+                        GameEventWrapper wrap = new GameEventWrapper(evt, gameVersion.EventVersion, Time);
+                        sw.Write(jstr + JsonMapper.ToJson(wrap) + ",");
+                    }
                     r = 0; //Dont log again - just exit
                 }
                 catch (Exception ex)
@@ -891,6 +892,7 @@ namespace MidaVel.Plugin.Backend
                     callback(false, www.responseCode, Encoding.UTF8.GetString(www.downloadHandler.data));
                 }
             }
+            www.Dispose();
         }
         IEnumerator CoroutineHttpPostJSON(string url, string jsonStr, System.Action<bool, long, string> callback,bool attachPVHeader)
         {
@@ -958,6 +960,7 @@ namespace MidaVel.Plugin.Backend
                     callback(false, www.responseCode, Encoding.UTF8.GetString(www.downloadHandler.data));
                 }
             }
+            www.Dispose();
         }
         #endregion
     }
