@@ -82,7 +82,7 @@ public class CoinsWidget : MonoBehaviour
                 return;
             }
 
-            var player = (PVBackendLogic.CommonPlayer)(payload as Player);
+            var player = payload as Player;
             var coins = player.inventory["coins"];
             var culture = new System.Globalization.CultureInfo("da-DK");
 

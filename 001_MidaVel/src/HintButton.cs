@@ -81,7 +81,6 @@ public class HintButton : MonoBehaviour, IInputHandler
             Notifications.Instance.DispatchGameEvent(new UseHintEvent { uses = uses });
             uses++;
 
-            var game = this.game as Game<WordGameData>;
             var results = game.PlayMove(new Move { moveType = MoveType.PlayHint });
 
             Notifications.Instance.Dispatch("On move results generated", results);
