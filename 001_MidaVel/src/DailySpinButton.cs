@@ -41,25 +41,25 @@ public class DailySpinButton : MonoBehaviour
         if (active)
         {
             button.interactable = true;
-            foreach (GameObject obj in activeObjects)
+            foreach (GameObject activeObject in activeObjects)
             {
-                obj.SetActive(true);
+                activeObject.SetActive(true);
             }
-            foreach (GameObject obj in inactiveObjects)
+            foreach (GameObject inactiveObject in inactiveObjects)
             {
-                obj.SetActive(false);
+                inactiveObject.SetActive(false);
             }
         }
         else
         {
             button.interactable = false;
-            foreach (GameObject obj in activeObjects)
+            foreach (GameObject activeObject in activeObjects)
             {
-                obj.SetActive(false);
+                activeObject.SetActive(false);
             }
-            foreach (GameObject obj in inactiveObjects)
+            foreach (GameObject inactiveObject in inactiveObjects)
             {
-                obj.SetActive(true);
+                inactiveObject.SetActive(true);
             }
         }
     }
