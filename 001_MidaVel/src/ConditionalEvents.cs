@@ -20,7 +20,7 @@ using UnityEngine;
 public class ConditionalEvents : MonoBehaviour
 {
     //Notifications events that the player will listen for.
-    //NotificationListentener is the name of the event we listen for!.
+    //NotificationListener is the name of the event we listen for!.
     //For every event, theres an action that takes an object as parameter 
     //You can implement the logic for the event of the Action and does so when the condition has been met!.
     Dictionary<string, ConditionalEvent[]> Events = new Dictionary<string, ConditionalEvent[]>()
@@ -114,7 +114,7 @@ public class ConditionalEvent
     /// 
     /// Example game events can be On Win Game, On Test etc.
     /// 
-    /// NotificationListentener is the name of the event we listen for!.
+    /// NotificationListener is the name of the event we listen for!.
     /// 
     /// The Action takes an object as parameter. For the game events on Win Game should
     /// the object be the current played level index!.
