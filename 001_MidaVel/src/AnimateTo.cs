@@ -1,7 +1,7 @@
 /*
  * Moves an Animatable to a position along one of the UI animations (AnimationLibrary.UI), or
- * plays the animation in place when no position is given. The animation clips are art that is not
- * here, so each one plays as an eased move (Curves.smooth) of DURATION seconds. onStart runs as the
+ * plays the animation in place when no position is given. The animation's name is not read: each
+ * one plays as an eased move (Curves.smooth) of DURATION seconds. onStart runs as the
  * animation starts, before anything moves, and onUpdate after each step. The position is a world
  * position, or a local one when local is set.
  */
