@@ -53,16 +53,16 @@ namespace MidaVel.GameTemplate.Interaction
 
 		public float GetSegmentDistance(int startIndex)
 		{
-			float num = 0f;
+			float distance = 0f;
 			if (startIndex < 0 || startIndex > points.Count)
 			{
 				throw new System.ArgumentOutOfRangeException();
 			}
 			for (int i = startIndex; i < points.Count - 1; i++)
 			{
-				num += Vector3.Distance(points[i], points[i + 1]);
+				distance += Vector3.Distance(points[i], points[i + 1]);
 			}
-			return num;
+			return distance;
 		}
 
 		internal void Update(Vector2 screenPosition, Vector3 worldPosition)
@@ -82,16 +82,16 @@ namespace MidaVel.GameTemplate.Interaction
 
 		public float GetSegmentDistance(int startIndex, int endIndex)
 		{
-			float num = 0f;
+			float distance = 0f;
 			if (startIndex < 0 || endIndex > points.Count)
 			{
 				throw new System.ArgumentOutOfRangeException();
 			}
 			for (int i = startIndex; i < endIndex - 1; i++)
 			{
-				num += Vector3.Distance(points[i], points[i + 1]);
+				distance += Vector3.Distance(points[i], points[i + 1]);
 			}
-			return num;
+			return distance;
 		}
 
 		public float GetSpeed()
@@ -115,16 +115,16 @@ namespace MidaVel.GameTemplate.Interaction
 			{
 				return Vector3.zero;
 			}
-			int num = points.Count - 1;
-			while (num > 0 && num >= points.Count - AVERAGE_SEGMENTS)
+			int index = points.Count - 1;
+			while (index > 0 && index >= points.Count - AVERAGE_SEGMENTS)
 			{
-				if ((points[num] - points[num - 1]).sqrMagnitude < 0.01f)
+				if ((points[index] - points[index - 1]).sqrMagnitude < 0.01f)
 				{
-					num--;
+					index--;
 				}
 				else
 				{
-					return (points[num] - points[num - 1]).normalized;
+					return (points[index] - points[index - 1]).normalized;
 				}
 			}
 			return (points[points.Count - 1] - points[points.Count - 2]).normalized;
