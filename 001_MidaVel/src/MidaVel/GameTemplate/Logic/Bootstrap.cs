@@ -30,9 +30,9 @@ namespace MidaVel.GameTemplate.Logic
             string scene = SceneManager.GetActiveScene().name;
             sceneDependenciesLoadOrder.Remove(scene);
 
-            foreach (string dependencie in sceneDependenciesLoadOrder)
+            foreach (string dependency in sceneDependenciesLoadOrder)
             {
-                SceneManager.LoadScene(dependencie, LoadSceneMode.Additive);
+                SceneManager.LoadScene(dependency, LoadSceneMode.Additive);
             }
         }
     }
