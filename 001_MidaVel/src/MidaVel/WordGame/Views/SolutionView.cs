@@ -59,18 +59,18 @@ namespace MidaVel.WordGame.Views
                 var game = payload as MidaVel.WordGame.Gamelogic.Game<MidaVel.WordGame.Gamelogic.WordGameData>;
                 var level = game.Level as MidaVel.WordGame.Gamelogic.WordGameLevel;
 
-                string[] lengths = level.words.OrderBy(word => word.Length).ToArray();
+                string[] sortedWords = level.words.OrderBy(word => word.Length).ToArray();
       
-                int indexOfWord = Array.IndexOf(lengths, level.words[0]);
+                int indexOfWord = Array.IndexOf(sortedWords, level.words[0]);
 
-                if (indexOfWord != lengths.Length - 1)
+                if (indexOfWord != sortedWords.Length - 1)
                 {
-                    string tmp = lengths[lengths.Length - 1];
-                    lengths[lengths.Length - 1] = level.words[0];
-                    lengths[indexOfWord] = tmp;
+                    string tmp = sortedWords[sortedWords.Length - 1];
+                    sortedWords[sortedWords.Length - 1] = level.words[0];
+                    sortedWords[indexOfWord] = tmp;
                 }
 
-                int wordCount = lengths.Length;
+                int wordCount = sortedWords.Length;
 
 
                 int columnCount = Mathf.CeilToInt((float)wordCount / (float)MAX_WORDS_PER_COLUMN);
@@ -105,13 +105,13 @@ namespace MidaVel.WordGame.Views
                         bool isStarWord = false;
                         GameObject coinPrefab = null;
 
-                        if (isNextStarLevel && level.words[0] == lengths[w])
+                        if (isNextStarLevel && level.words[0] == sortedWords[w])
                         {
                             isStarWord = true;
                             coinPrefab = CoinRewardPrefab;
 
                         }
-                        wordView.Init(lengths[w], LetterPrefab, LetterBGPrefab, isStarWord ? CorrectStarLetterParticles : CorrectLetterParticles, coinPrefab, columnCount == 1, false, isStarWord);
+                        wordView.Init(sortedWords[w], LetterPrefab, LetterBGPrefab, isStarWord ? CorrectStarLetterParticles : CorrectLetterParticles, coinPrefab, columnCount == 1, false, isStarWord);
                     }
 
                     if (c == 1 && wordCount % 2 == 1)
