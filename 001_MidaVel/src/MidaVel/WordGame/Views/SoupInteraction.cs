@@ -74,9 +74,9 @@ namespace MidaVel.WordGame.Views
                 //remove if back
                 else if (word.Count > 1 && word[word.Count - 2] == letter)
                 {
-                    var lastTouchedWord = word[word.Count - 1];
+                    var untouchedLetter = word[word.Count - 1];
                     word.RemoveAt(word.Count - 1);
-                    Notifications.Instance.Dispatch("On Letter Untouched", lastTouchedWord);
+                    Notifications.Instance.Dispatch("On Letter Untouched", untouchedLetter);
                 }
             }
         }
