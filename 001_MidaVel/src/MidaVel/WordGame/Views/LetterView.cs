@@ -136,11 +136,11 @@ namespace MidaVel.WordGame.Views
             }
         }
 
-        public void CanIdleRotate(bool y)
+        public void CanIdleRotate(bool canRotate)
         {
-            canIdleRotate = y;
+            canIdleRotate = canRotate;
 
-            if (!y)
+            if (!canRotate)
             {
                 lastRotation = transform.rotation.eulerAngles.z;
             }
