@@ -287,7 +287,7 @@ namespace MidaVel.WordGame.Views
 		{
 			float startSize = rectTransform.sizeDelta.x;
 
-			float endSize = (float)START_SIZE + (((float)numberOfLetters - 1) * LETTER_SIZE) + ((float)(numberOfLetters - 1) * layoutGroup.spacing);
+			float endSize = START_SIZE + (((float)numberOfLetters - 1) * LETTER_SIZE) + ((float)(numberOfLetters - 1) * layoutGroup.spacing);
 			AnimationCurve curve = (endSize > startSize) ? rectScaleUpCurve : rectScaleDownCurve;
 
 			float t = 0;
