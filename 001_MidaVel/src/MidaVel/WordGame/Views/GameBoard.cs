@@ -98,10 +98,8 @@ namespace MidaVel.WordGame.Views
 
 		private void OnMoveResults(object payload)
 		{
-			if(payload is MoveResult[])
+			if(payload is MoveResult[] results)
 			{
-				MoveResult[] results = (MoveResult[])payload;
-
 				if(results.Any(mr => mr.moveResult == MoveResult.MoveResultType.Shuffle))
 				{
 					Shuffler.Shuffle(lettersInGame, center, radius);
@@ -143,8 +141,6 @@ namespace MidaVel.WordGame.Views
 		{
 			if(payload is Move)
 			{
-				Move move = (Move)payload;
-
 				for (int i = 0; i < lettersInSoup.Count; i++)
 				{
 					lettersInSoup[i].PopupFromSoup();

@@ -71,9 +71,8 @@ namespace MidaVel.WordGame.Views
 
 		private void OnInteraction(object payload)
 		{
-			if (payload is Move)
+			if (payload is Move move)
 			{
-				Move move = (Move)payload;
 				MoveResult[] results = game.PlayMove(move);
 				Notifications.Instance.Dispatch("On move results generated", results);
 			}
