@@ -18,25 +18,25 @@ public class TimeConverter
 	{
 		long hours = seconds / 3600;
 		seconds -= hours * 3600;
-		long num = seconds / 60;
-		seconds -= num * 60;
+		long minutes = seconds / 60;
+		seconds -= minutes * 60;
 		// D2 pads to two digits but sets no upper limit, so 100 hours or more shows all the
 		// digits.
-		return string.Format("{0}:{1}:{2}", hours.ToString("D2"), num.ToString("D2"), seconds.ToString("D2"));
+		return string.Format("{0}:{1}:{2}", hours.ToString("D2"), minutes.ToString("D2"), seconds.ToString("D2"));
 	}
 
 	public static string ConvertSecondsToHHMM(long seconds)
 	{
-		long num = seconds / 3600;
+		long hours = seconds / 3600;
 		// Leftover seconds are dropped, so 3725 gives "01:02".
-		long num2 = (seconds - num * 3600) / 60;
-		return string.Format("{0}:{1}", num.ToString("D2"), num2.ToString("D2"));
+		long minutes = (seconds - hours * 3600) / 60;
+		return string.Format("{0}:{1}", hours.ToString("D2"), minutes.ToString("D2"));
 	}
 
 	public static string ConvertSecondsToMMSS(long seconds)
 	{
-		long num = seconds / 60;
-		seconds -= num * 60;
-		return string.Format("{0}:{1}", num.ToString("D2"), seconds.ToString("D2"));
+		long minutes = seconds / 60;
+		seconds -= minutes * 60;
+		return string.Format("{0}:{1}", minutes.ToString("D2"), seconds.ToString("D2"));
 	}
 }
