@@ -8,7 +8,7 @@ namespace SolleTo
         {
             if (Application.platform == RuntimePlatform.Android)
             {
-                return IdStrings.adUnits_adnroid[format];
+                return IdStrings.adUnits_android[format];
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {

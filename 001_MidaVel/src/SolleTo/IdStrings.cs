@@ -8,7 +8,7 @@ namespace SolleTo
 
         public static readonly string appId_ios = "YOUR_IOS_ADMOB_APP_ID";
 
-        public static readonly Dictionary<PVAdService.AdFormat, string> adUnits_adnroid = new Dictionary<PVAdService.AdFormat, string>()
+        public static readonly Dictionary<PVAdService.AdFormat, string> adUnits_android = new Dictionary<PVAdService.AdFormat, string>()
         {
             { PVAdService.AdFormat.Banner, "YOUR_ANDROID_BANNER_AD_UNIT_ID" },
             { PVAdService.AdFormat.Interstitial, "YOUR_ANDROID_INTERSTITIAL_AD_UNIT_ID" },
