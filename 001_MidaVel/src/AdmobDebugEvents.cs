@@ -39,9 +39,9 @@ public class AdmobDebugEvents : MonoBehaviour
                 RegisterEvents(videoAd);
             }
 
-            if (AdmobController.ads.interstialAd != null && interstitialAd != AdmobController.ads.interstialAd)
+            if (AdmobController.ads.interstitialAd != null && interstitialAd != AdmobController.ads.interstitialAd)
             {
-                interstitialAd = AdmobController.ads.interstialAd;
+                interstitialAd = AdmobController.ads.interstitialAd;
                 RegisterEvents(interstitialAd);
             }
 

@@ -8,6 +8,6 @@ namespace SolleTo
     public class AdContainer
     {
         public RewardBasedVideoAd rewardedVideoAd;
-        public InterstitialAd interstialAd;
+        public InterstitialAd interstitialAd;
     }
 }

@@ -38,8 +38,8 @@ namespace SolleTo
             }
             if (format == AdFormat.Interstitial)
             {
-                Debug.Log("Checking if ad is available from AdmobController: " + (ads.interstialAd != null && ads.interstialAd.IsLoaded()));
-                return ads.interstialAd != null && ads.interstialAd.IsLoaded();
+                Debug.Log("Checking if ad is available from AdmobController: " + (ads.interstitialAd != null && ads.interstitialAd.IsLoaded()));
+                return ads.interstitialAd != null && ads.interstitialAd.IsLoaded();
             }
             Debug.LogError("format not supported, " + format);
             return false;

@@ -21,7 +21,7 @@ namespace SolleTo
         {
             if (format == AdFormat.Interstitial)
             {
-                ads.interstialAd.Show();
+                ads.interstitialAd.Show();
             }
             else if (format == AdFormat.RewardedVideo)
             {

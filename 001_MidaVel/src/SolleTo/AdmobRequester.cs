@@ -25,13 +25,13 @@ namespace SolleTo
             if (format == AdFormat.Interstitial)
             {
                 // An interstitial plays once; each request loads a new one in place of the old.
-                if (ads.interstialAd != null)
+                if (ads.interstitialAd != null)
                 {
-                    ads.interstialAd.Destroy();
+                    ads.interstitialAd.Destroy();
                 }
-                ads.interstialAd = new InterstitialAd(AdmobIds.GetAdUnitId(format));
-                adEvents.RegisterEvents(ads.interstialAd);
-                ads.interstialAd.LoadAd(new AdRequest.Builder().Build());
+                ads.interstitialAd = new InterstitialAd(AdmobIds.GetAdUnitId(format));
+                adEvents.RegisterEvents(ads.interstitialAd);
+                ads.interstitialAd.LoadAd(new AdRequest.Builder().Build());
             }
             else if (format == AdFormat.RewardedVideo)
             {
