@@ -70,14 +70,14 @@ public class SettingsPopup : Popup
 
         Notifications.Instance.Register("PurchasesRestored", OnPurchasesRestored);
         Notifications.Instance.Register("IdentityCreated", SetLoginButtonText);
-        Notifications.Instance.Register("IdentityCreated", UpdatePlayerInbfoText);
+        Notifications.Instance.Register("IdentityCreated", UpdatePlayerInfoText);
     }
 
     private void OnDestroy()
     {
         Notifications.Instance.Unregister("PurchasesRestored", OnPurchasesRestored);
         Notifications.Instance.Unregister("IdentityCreated", SetLoginButtonText);
-        Notifications.Instance.Unregister("IdentityCreated", UpdatePlayerInbfoText);
+        Notifications.Instance.Unregister("IdentityCreated", UpdatePlayerInfoText);
     }
 
     private void OnEnable()
@@ -143,10 +143,10 @@ public class SettingsPopup : Popup
 
     void Start()
     {
-        UpdatePlayerInbfoText();
+        UpdatePlayerInfoText();
     }
 
-    void UpdatePlayerInbfoText(object payload = null)
+    void UpdatePlayerInfoText(object payload = null)
     {
         versionText.text = String.Format("Version: {0}", Application.version);
         if(IdentityBackend.Instance.UserToken.Id != null)
