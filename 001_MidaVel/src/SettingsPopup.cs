@@ -189,9 +189,8 @@ public class SettingsPopup : Popup
 
     private void ToggleSound(object payload)
     {
-        if (payload is bool)
+        if (payload is bool sound)
         {
-            bool sound = (bool)payload;
             if (sound)
             {
                 soundImage.sprite = soundOn;
@@ -214,9 +213,8 @@ public class SettingsPopup : Popup
 
     private void ToggleMusic(object payload)
     {
-        if (payload is bool)
+        if (payload is bool music)
         {
-            bool music = (bool)payload;
             if(music)
             {
                 musicImage.sprite = musicOn;
