@@ -16,20 +16,20 @@ public static class WeightedRandomization
 		}
 		int totalWeight = list.Sum((T c) => c.Weight);
 		int result = Random.Range(0, totalWeight);
-		int previouses = 0;
+		int previousWeights = 0;
 		foreach (T val in list)
 		{
-			// Returns val once result falls inside its span from previouses up to previouses +
+			// Returns val once result falls inside its span from previousWeights up to previousWeights +
 			// Weight. With weights 3 and 1, a result of 3 passes over the first item and picks the
 			// second.
-			for (int i = previouses; i < val.Weight + previouses; i++)
+			for (int i = previousWeights; i < val.Weight + previousWeights; i++)
 			{
 				if (i >= result)
 				{
 					return val;
 				}
 			}
-			previouses += val.Weight;
+			previousWeights += val.Weight;
 		}
 		return list.First();
 	}
