@@ -138,9 +138,9 @@ public class TextAnimation : MonoBehaviour
 			rest += countSpeed * Time.deltaTime;
 			if (rest > 1f)
 			{
-				int pesos = Mathf.FloorToInt(rest);
-				rest -= pesos;
-				currCount += pesos;
+				int step = Mathf.FloorToInt(rest);
+				rest -= step;
+				currCount += step;
 			}
 			// Clamps the last step so the shown value never passes endCount.
 			if (currCount > endCount)
@@ -187,9 +187,9 @@ public class TextAnimation : MonoBehaviour
 			rest += countSpeed * Time.deltaTime;
 			if (rest > 1f)
 			{
-				int pesos = Mathf.FloorToInt(rest);
-				rest -= pesos;
-				currCount += pesos;
+				int step = Mathf.FloorToInt(rest);
+				rest -= step;
+				currCount += step;
 			}
 			if (currCount > endValue)
 			{
