@@ -90,7 +90,7 @@ public class Transition : MonoBehaviour
     }
 
     /// <summary>
-    /// Transitions into a transition state. Remember to readjust this with a next StartTranstition call!
+    /// Transitions into a transition state. Remember to readjust this with a next StartTransition call!
     /// </summary>
     public void TransitionToBlack(float transitionTime = 1, System.Action callback = null)
     {
