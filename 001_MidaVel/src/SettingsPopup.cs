@@ -70,14 +70,14 @@ public class SettingsPopup : Popup
 
         Notifications.Instance.Register("PurchasesRestored", OnPurchasesRestored);
         Notifications.Instance.Register("IdentityCreated", SetLoginButtonText);
-        Notifications.Instance.Register("IdentityCreated", UpdatePlayerInbfoText);
+        Notifications.Instance.Register("IdentityCreated", UpdatePlayerInfoText);
     }
 
     private void OnDestroy()
     {
         Notifications.Instance.Unregister("PurchasesRestored", OnPurchasesRestored);
         Notifications.Instance.Unregister("IdentityCreated", SetLoginButtonText);
-        Notifications.Instance.Unregister("IdentityCreated", UpdatePlayerInbfoText);
+        Notifications.Instance.Unregister("IdentityCreated", UpdatePlayerInfoText);
     }
 
     private void OnEnable()
@@ -143,10 +143,10 @@ public class SettingsPopup : Popup
 
     void Start()
     {
-        UpdatePlayerInbfoText();
+        UpdatePlayerInfoText();
     }
 
-    void UpdatePlayerInbfoText(object payload = null)
+    void UpdatePlayerInfoText(object payload = null)
     {
         versionText.text = String.Format("Version: {0}", Application.version);
         if(IdentityBackend.Instance.UserToken.Id != null)
@@ -189,9 +189,8 @@ public class SettingsPopup : Popup
 
     private void ToggleSound(object payload)
     {
-        if (payload is bool)
+        if (payload is bool sound)
         {
-            bool sound = (bool)payload;
             if (sound)
             {
                 soundImage.sprite = soundOn;
@@ -214,9 +213,8 @@ public class SettingsPopup : Popup
 
     private void ToggleMusic(object payload)
     {
-        if (payload is bool)
+        if (payload is bool music)
         {
-            bool music = (bool)payload;
             if(music)
             {
                 musicImage.sprite = musicOn;
