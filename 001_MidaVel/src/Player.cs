@@ -22,7 +22,7 @@ public class Player : CommonPlayer
 
     public bool boughtIapFirstTime;
     public bool hasBoughtAdFree;
-    public IapPurchasses iapPurchasses = new IapPurchasses();
+    public IapPurchases iapPurchasses = new IapPurchases();
 
     public bool sound = true;
     public bool music = true;
