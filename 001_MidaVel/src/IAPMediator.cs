@@ -15,7 +15,7 @@ public class IAPMediator
     {
         public const string RestorePurchases = "RestorePurchases";
         public const string PurchasesRestored = "PurchasesRestored";
-        public const string PurchaseProductSucces = "PurchaseProductSucces";
+        public const string PurchaseProductSuccess = "PurchaseProductSucces";
     }
 
     static Dictionary<PVIAPProducts.ProductType, IAPProduct> productData;
@@ -96,7 +96,7 @@ public class IAPMediator
         });
 
         DisplayPurchaseSuccessfulPopup(product, productData.PurchaseSuccessString);
-        Notifications.Instance.Dispatch(NotificationIds.PurchaseProductSucces, product);
+        Notifications.Instance.Dispatch(NotificationIds.PurchaseProductSuccess, product);
     }
 
     void DisplayPurchaseSuccessfulPopup(PVIAPProducts.ProductType purchasedProduct, string popupMessage)

@@ -65,14 +65,14 @@ public class IAPPurchasePopup : Popup
 
         SoundManager.Instance.PlaySound("OpenShop", null);
 
-        Notifications.Instance.Register(IAPMediator.NotificationIds.PurchaseProductSucces, OnPurchaseSuccess);
+        Notifications.Instance.Register(IAPMediator.NotificationIds.PurchaseProductSuccess, OnPurchaseSuccess);
         UpdateViewState();
     }
 
     public override void Hide()
     {
         base.Hide();
-        Notifications.Instance.Unregister(IAPMediator.NotificationIds.PurchaseProductSucces, OnPurchaseSuccess);
+        Notifications.Instance.Unregister(IAPMediator.NotificationIds.PurchaseProductSuccess, OnPurchaseSuccess);
     }
 
     void SetState(States newState)
