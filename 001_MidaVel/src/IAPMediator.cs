@@ -101,7 +101,7 @@ public class IAPMediator
 
     void DisplayPurchaseSuccessfulPopup(PVIAPProducts.ProductType purchasedProduct, string popupMessage)
     {
-        IAPPurchaseSuccessPopupVO IAPPurchaseSuccessPopupVO = new IAPPurchaseSuccessPopupVO()
+        IAPPurchaseSuccessPopupVO viewObject = new IAPPurchaseSuccessPopupVO()
         {
             Header = "Køb \n gennemført",
             Message = popupMessage,
@@ -111,7 +111,7 @@ public class IAPMediator
         OpenPopupParameters openParameters = new OpenPopupParameters()
         {
             PopupName = "IAPPurchaseSuccessPopup",
-            ViewObject = IAPPurchaseSuccessPopupVO
+            ViewObject = viewObject
         };
 
         Notifications.Instance.Dispatch("OpenPopup", openParameters);

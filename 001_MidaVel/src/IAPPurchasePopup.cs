@@ -185,12 +185,12 @@ public class IAPPurchasePopup : Popup
 
     IAPGUIItem InstantiateScrollItem(IAPGUIItem prefab)
     {
-        IAPGUIItem pos = Instantiate(prefab);
-        pos.transform.SetParent(prefab.transform.parent);
-        pos.transform.localScale = Vector3.one;
-        pos.transform.localPosition = Vector3.zero;
+        IAPGUIItem item = Instantiate(prefab);
+        item.transform.SetParent(prefab.transform.parent);
+        item.transform.localScale = Vector3.one;
+        item.transform.localPosition = Vector3.zero;
 
-        return pos;
+        return item;
     }
 
     IEnumerable<PVIAPProducts.ProductType> MakePacksProductList()
