@@ -43,11 +43,11 @@ public class LevelContainerComparer : MonoBehaviour
         lc2.Levels = lc2.Levels.Where(l => !removableList.Contains(l)).ToArray();
     }
 
-    public bool LevelsIdentical(WordGameLevel levelone, WordGameLevel levelTwo) {
-        if (levelone.words.Length != levelTwo.words.Length) {
+    public bool LevelsIdentical(WordGameLevel levelOne, WordGameLevel levelTwo) {
+        if (levelOne.words.Length != levelTwo.words.Length) {
             return false;
         }
-        var wordListOne = levelone.words.OrderBy(wo => wo).ToArray();
+        var wordListOne = levelOne.words.OrderBy(wo => wo).ToArray();
         var wordListTwo = levelTwo.words.OrderBy(wo => wo).ToArray();
 
         for (int i = 0; i < wordListOne.Length; i++) {

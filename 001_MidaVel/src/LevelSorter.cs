@@ -18,8 +18,8 @@ public class LevelSorter
         WordGameLevel[] gradedList = levelContainer.Levels.Except(tutorial).ToArray();
         WordGameLevel[] starters = GetGradedLevels(gradedList, levelContainer.DifficultyCurve, levelContainer.GradedLevels, levelContainer.tutorialLevelCount);
         var remaining = levelContainer.Levels.Except(tutorial).Except(starters).OrderBy(l => UnityEngine.Random.Range(0.0f, float.MaxValue)).ToArray();
-        var starterSerie = tutorial.Concat(starters).ToArray();
-        var levelPack = new LevelPack(remaining, starterSerie);
+        var starterSeries = tutorial.Concat(starters).ToArray();
+        var levelPack = new LevelPack(remaining, starterSeries);
         return levelPack;
     }
 
@@ -42,16 +42,16 @@ public class LevelSorter
     }
 
     private List<WordGameLevel> FindClosestLevels(float targetDifficulty, List<WordGameLevel> levels, int threshold) {
-        var deltas = new List<WordGameLevel>();
+        var closeLevels = new List<WordGameLevel>();
         for (int i = 0; i < levels.Count; i++) {
             var delta = Mathf.Abs(levels[i].totalDifficulty - targetDifficulty);
             if (delta <= threshold) {
-                deltas.Add(levels[i]);
+                closeLevels.Add(levels[i]);
             }
         }
 
-        if (deltas.Count > 0) {
-            return deltas;
+        if (closeLevels.Count > 0) {
+            return closeLevels;
         }
 
         return FindClosestLevels(targetDifficulty, levels, threshold + 1);

@@ -108,7 +108,7 @@ public class PVAdjust : MonoBehaviour
 		string transactionId= pur.purchasedProduct.transactionID;
 
 		double localPrice = (double)pur.purchasedProduct.metadata.localizedPrice;
-		string isoCurreny = pur.purchasedProduct.metadata.isoCurrencyCode;
+		string isoCurrency = pur.purchasedProduct.metadata.isoCurrencyCode;
 
 		var productType = PVIAPProducts.TypeFromId(productid);
 
@@ -128,7 +128,7 @@ public class PVAdjust : MonoBehaviour
 		}
 
 		SendAdjustEvent(tokens[AdjustEvents.IAPCount]);
-		SendAdjustEvent(tokens[AdjustEvents.IAPRevenue], localPrice, isoCurreny, transactionId);
+		SendAdjustEvent(tokens[AdjustEvents.IAPRevenue], localPrice, isoCurrency, transactionId);
 		SendAdjustEvent(iapTokens[productType]);
 	}
     private void OnProgressionAdvanced(int progression)
