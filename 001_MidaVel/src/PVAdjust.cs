@@ -88,9 +88,8 @@ public class PVAdjust : MonoBehaviour
 
     private void OnPlayerUpdated(object payload)
     {
-        if (payload is Player)
+        if (payload is Player player)
         {
-            Player player = payload as Player;
             int newProgression = player.progress;
 
             if (currentProgression != null && newProgression > currentProgression)

@@ -72,10 +72,8 @@ public class PausePopup : Popup
     }
     private void ToggleSound(object payload)
     {
-        if (payload is bool)
+        if (payload is bool play)
         {
-            bool play = (bool)payload;
-
             if (play)
             {
                 soundImage.sprite = soundOn;
@@ -88,10 +86,8 @@ public class PausePopup : Popup
     }
     private void ToggleMusic(object payload)
     {
-        if (payload is bool)
+        if (payload is bool play)
         {
-            bool play = (bool)payload;
-
             if (play)
             {
                 musicImage.sprite = musicOn;
