@@ -42,22 +42,19 @@ public class IAPGUIItem : MonoBehaviour
             }
             else
             {
-                CultureInfo cultures = new CultureInfo("da-DK");
-                coinsText.text = item.inventory.GetCount("coins").ToString("N0", cultures);
+                coinsText.text = item.inventory.GetCount("coins").ToString("N0", new CultureInfo("da-DK"));
             }
 
         }
             
         if (saleText)
         {
-            var saleNr = GetOnSaleNumber(product);
-            saleText.text = saleNr.ToUpper();
+            saleText.text = GetOnSaleNumber(product).ToUpper();
         }
 
         if (gratisText)
         {
-            var free = GetFree(product);
-            gratisText.text = free;
+            gratisText.text = GetFree(product);
         }
 
         //Logic: Dynamically change coins size and positions: //

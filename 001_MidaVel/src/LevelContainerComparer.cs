@@ -72,8 +72,7 @@ public class LevelContainerComparer : MonoBehaviour
 
     public void Save(List<LevelContainer> containers) {
         foreach (var container in containers) {
-            var levelContainer = JsonMapper.ToJson(container);
-            System.IO.File.WriteAllText(EDITED_LEVELS_PATH + container.name + ".json", levelContainer);
+            System.IO.File.WriteAllText(EDITED_LEVELS_PATH + container.name + ".json", JsonMapper.ToJson(container));
         }
     }
 }

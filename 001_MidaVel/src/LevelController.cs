@@ -72,9 +72,8 @@ public class LevelController : MonoBehaviour
 
         InitRandom(ForceShuffle);
         levelContainers = LoadLevelsFromDrive();
-        var useUniversum = UseShuffledLevels();
         
-        if (useUniversum)
+        if (UseShuffledLevels())
         {
             var shuffled = levelContainers.SelectMany(lc => lc.Levels).ToArray();
             shuffled = shuffled.OrderBy(_ => UnityEngine.Random.Range(0.0f, float.MaxValue)).ToArray();
@@ -84,8 +83,7 @@ public class LevelController : MonoBehaviour
         {
             for (int i = 0; i < levelContainers.Count; i++)
             {               
-                var levelPack = sorter.Sort(levelContainers[i]);
-                levelPacks.Add(levelPack);
+                levelPacks.Add(sorter.Sort(levelContainers[i]));
             }
         }
 

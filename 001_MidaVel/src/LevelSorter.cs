@@ -19,8 +19,7 @@ public class LevelSorter
         WordGameLevel[] starters = GetGradedLevels(gradedList, levelContainer.DifficultyCurve, levelContainer.GradedLevels, levelContainer.tutorialLevelCount);
         var remaining = levelContainer.Levels.Except(tutorial).Except(starters).OrderBy(l => UnityEngine.Random.Range(0.0f, float.MaxValue)).ToArray();
         var starterSeries = tutorial.Concat(starters).ToArray();
-        var levelPack = new LevelPack(remaining, starterSeries);
-        return levelPack;
+        return new LevelPack(remaining, starterSeries);
     }
 
     WordGameLevel[] GetGradedLevels(WordGameLevel[] levelList, AnimationCurve curve, int nrOfLevels, int tutorialLevels) {

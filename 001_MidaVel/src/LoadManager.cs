@@ -15,8 +15,7 @@ public class LoadManager : MonoBehaviour
       }
 
       if (_instance == null) {
-        var g = new GameObject("Load Manager");
-        _instance = g.AddComponent<LoadManager>();
+        _instance = new GameObject("Load Manager").AddComponent<LoadManager>();
       }
 
       return _instance;
@@ -43,8 +42,7 @@ public class LoadManager : MonoBehaviour
 
   public void GetScene(string sceneName, System.Action OnLoaded, float minLoadTime= 0f)
   {
-    IEnumerator loadScene = LoadScene(sceneName,OnLoaded, minLoadTime);
-    StartCoroutine(loadScene);
+    StartCoroutine(LoadScene(sceneName,OnLoaded, minLoadTime));
   }
 
   private IEnumerator LoadScene(string sceneName, System.Action OnSceneLoaded, float minLoadTime)

@@ -37,8 +37,7 @@ public class Preloader : MonoBehaviour
   void DoesGameNeedUpdate(object payload)
   {
 
-    bool doesGameNeedUpdate = (bool)payload;
-    if (doesGameNeedUpdate) {
+    if ((bool)payload) {
       MidaVel.PopupMediator.OpenPopupParameters parameters = new MidaVel.PopupMediator.OpenPopupParameters();
       parameters.PopupName = "MessagePopup";
       parameters.ViewObject = new MidaVel.PopupMediator.MessagePopupVO() {

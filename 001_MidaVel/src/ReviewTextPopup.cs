@@ -99,7 +99,6 @@ public class ReviewTextPopup : Popup
 
     private void CheckButtonState()
     {
-        var formValid = IsFormValid();
-        Send.gameObject.SetActive(formValid);
+        Send.gameObject.SetActive(IsFormValid());
     }
 }
