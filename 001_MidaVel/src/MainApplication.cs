@@ -17,7 +17,7 @@ public class MainApplication : MonoBehaviour
     }
   }
 
-  private const int FRAME_RATE = 60;
+  public const int FRAME_RATE = 60;
   private static readonly HashSet<Action> listeners = new HashSet<Action>();
   private static bool loaded = false;
 

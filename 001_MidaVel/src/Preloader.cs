@@ -66,7 +66,7 @@ public class Preloader : MonoBehaviour
     bool termsUpdated = false;
     bool firstStart = false;
 
-    Application.targetFrameRate = 60;
+    Application.targetFrameRate = MainApplication.FRAME_RATE;
     
     if (permissions != null) {
       termsUpdated = true;
