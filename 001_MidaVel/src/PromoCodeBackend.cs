@@ -28,7 +28,7 @@ public class PromoCodeBackend :MonoBehaviour
             code = promoCode,
             application_id = APPLICATION_ID
         };
-        return JsonMapper.ToJson(data).ToString();
+        return JsonMapper.ToJson(data);
     }
 
     public void ForceSyncDelayed(int delay)
