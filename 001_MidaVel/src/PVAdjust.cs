@@ -88,9 +88,8 @@ public class PVAdjust : MonoBehaviour
 
     private void OnPlayerUpdated(object payload)
     {
-        if (payload is Player)
+        if (payload is Player player)
         {
-            Player player = payload as Player;
             int newProgression = player.progress;
 
             if (currentProgression != null && newProgression > currentProgression)
@@ -108,7 +107,7 @@ public class PVAdjust : MonoBehaviour
 		string transactionId= pur.purchasedProduct.transactionID;
 
 		double localPrice = (double)pur.purchasedProduct.metadata.localizedPrice;
-		string isoCurreny = pur.purchasedProduct.metadata.isoCurrencyCode;
+		string isoCurrency = pur.purchasedProduct.metadata.isoCurrencyCode;
 
 		var productType = PVIAPProducts.TypeFromId(productid);
 
@@ -128,7 +127,7 @@ public class PVAdjust : MonoBehaviour
 		}
 
 		SendAdjustEvent(tokens[AdjustEvents.IAPCount]);
-		SendAdjustEvent(tokens[AdjustEvents.IAPRevenue], localPrice, isoCurreny, transactionId);
+		SendAdjustEvent(tokens[AdjustEvents.IAPRevenue], localPrice, isoCurrency, transactionId);
 		SendAdjustEvent(iapTokens[productType]);
 	}
     private void OnProgressionAdvanced(int progression)

@@ -37,8 +37,7 @@ public class Preloader : MonoBehaviour
   void DoesGameNeedUpdate(object payload)
   {
 
-    bool doesGameNeedUpdate = (bool)payload;
-    if (doesGameNeedUpdate) {
+    if ((bool)payload) {
       MidaVel.PopupMediator.OpenPopupParameters parameters = new MidaVel.PopupMediator.OpenPopupParameters();
       parameters.PopupName = "MessagePopup";
       parameters.ViewObject = new MidaVel.PopupMediator.MessagePopupVO() {
@@ -67,7 +66,7 @@ public class Preloader : MonoBehaviour
     bool termsUpdated = false;
     bool firstStart = false;
 
-    Application.targetFrameRate = 60;
+    Application.targetFrameRate = MainApplication.FRAME_RATE;
     
     if (permissions != null) {
       termsUpdated = true;
