@@ -2,7 +2,7 @@ using System.Collections;
 using System.Linq;
 using MidaVel.Plugin;
 using MidaVel.Plugin.Backend;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using UnityEngine;
 
 [System.Serializable]

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using MidaVel.WordGame.Gamelogic;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 public class LevelContainerComparer : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using MidaVel.Plugin;
 using System.Linq;
 using UnityEngine.Networking;
 using MidaVel.WordGame.Gamelogic;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 public class LevelLoader
 {

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using MidaVel.Plugin.Backend;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using MidaVel.Plugin;
 using System.Text;
 

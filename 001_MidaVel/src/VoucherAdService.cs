@@ -56,7 +56,7 @@ public class VoucherAdService : Singleton<VoucherAdService>
         // OnSuccess has started.
         try
         {
-            VoucherData[] jsonData = MidaVel.Plugin.LitJson.JsonMapper.ToObject<VoucherData[]>(www.text);
+            VoucherData[] jsonData = LitJson.JsonMapper.ToObject<VoucherData[]>(www.text);
             OnSuccess.Invoke(jsonData);
         }
         catch (Exception e)

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using Newtonsoft.Json.Linq;
 using PVBackendLogic;
 using PVBackendLogic.Interfaces;
@@ -29,7 +29,7 @@ namespace MidaVel.Server
         public static string Run(string playerJson, IDictionary<string, string> resources, IEnumerable<JToken> events)
         {
             var logic = new PlayerLogic(resources);
-            logic.player = new DataStore(JsonMapper.ToObject(logic.factory.GetPlayerResourceVersion().ResourceType, playerJson));
+            logic.player = new DataStore(JsonMapper.ToObject(playerJson, logic.factory.GetPlayerResourceVersion().ResourceType));
             foreach (JToken record in events)
             {
                 Type type;
@@ -38,7 +38,7 @@ namespace MidaVel.Server
                 try
                 {
                     logic.Time = (long?)record["time"] ?? 0;
-                    var evt = (IGameEvent)JsonMapper.ToObject(type, (record["data"] ?? new JObject()).ToString());
+                    var evt = (IGameEvent)JsonMapper.ToObject((record["data"] ?? new JObject()).ToString(), type);
                     foreach (IPlayerEvent playerEvent in evt.Execute(logic).ToArray())
                     {
                         playerEvent.Time = logic.Time;
@@ -65,7 +65,7 @@ namespace MidaVel.Server
                 return player.Data;
             string json;
             var version = factory.GetResourceVersions().FirstOrDefault(v => v.Name == key);
-            return version != null && resources.TryGetValue(key, out json) ? JsonMapper.ToObject(version.ResourceType, json) : null;
+            return version != null && resources.TryGetValue(key, out json) ? JsonMapper.ToObject(json, version.ResourceType) : null;
         }
     }
 }

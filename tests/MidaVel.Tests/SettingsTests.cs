@@ -118,7 +118,7 @@ namespace MidaVel.Tests
             NotificationCallback onSync = p => syncs++;
             Notifications.Instance.Register("ForceSync", onSync);
             // The game server holds the player, so the full retrieval after the sync finds it.
-            game.Server.Players[IdentityBackend.Instance.UserToken.Id] = MidaVel.Plugin.LitJson.JsonMapper.ToJson(BackendAdapter.Instance.GetPlayer());
+            game.Server.Players[IdentityBackend.Instance.UserToken.Id] = LitJson.JsonMapper.ToJson(BackendAdapter.Instance.GetPlayer());
             try
             {
                 PopupUtility.OpenPopup("WebViewPopup", new WebViewPopupVO { Url = "https://pages.example/a" });
@@ -207,7 +207,7 @@ namespace MidaVel.Tests
         [Fact]
         public void AClosedWebViewNoLongerFollowsThePlayersPoints()
         {
-            game.Server.Players[IdentityBackend.Instance.UserToken.Id] = MidaVel.Plugin.LitJson.JsonMapper.ToJson(BackendAdapter.Instance.GetPlayer());
+            game.Server.Players[IdentityBackend.Instance.UserToken.Id] = LitJson.JsonMapper.ToJson(BackendAdapter.Instance.GetPlayer());
             PopupUtility.OpenPopup("WebViewPopup", new WebViewPopupVO { Url = "https://pages.example/a" });
             Engine.Run(0.1f);
             var label = Object.FindObjectOfType<WebViewPopup>().transform.Find("TopBar/VPDisplay/Label").GetComponent<TMPro.TextMeshProUGUI>();

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using PVBackendLogic.Interfaces;
 
 namespace PVBackendLogic
@@ -42,7 +42,7 @@ namespace PVBackendLogic
 
                 Type type;
                 if (linked.name != null && playerEventTypes.TryGetValue(linked.name, out type))
-                    linked.evt = (IPlayerEvent)JsonMapper.ToObject(type, item.ToJson());
+                    linked.evt = (IPlayerEvent)JsonMapper.ToObject(item.ToJson(), type);
                 result.Add(linked);
             }
             return result;

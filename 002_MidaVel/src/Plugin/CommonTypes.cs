@@ -1,4 +1,4 @@
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 
 namespace MidaVel.Plugin

@@ -3,7 +3,7 @@ using LoginResult = Facebook.Unity.ILoginResult;
 using AccessToken = Facebook.Unity.AccessToken;
 using GraphResult = Facebook.Unity.IGraphResult;
 using HttpMethod = Facebook.Unity.HttpMethod;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

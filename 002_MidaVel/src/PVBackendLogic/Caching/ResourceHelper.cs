@@ -8,7 +8,7 @@ using System;
 using System.Collections;
 using System.IO;
 using MidaVel.Plugin;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using UnityEngine;
 
 namespace PVBackendLogic.Caching
@@ -82,7 +82,7 @@ namespace PVBackendLogic.Caching
         {
             try
             {
-                return JsonMapper.ToObject(rd.ResourceType, json);
+                return JsonMapper.ToObject(json, rd.ResourceType);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 
 namespace MidaVel.Plugin.Backend

@@ -10,7 +10,7 @@ namespace MidaVel.Plugin.Backend
     {
         public static void Initialize()
         {
-            global::LitJson.JsonMapper.RegisterExporter<Keyframe>((key, writer) =>
+            LitJson.JsonMapper.RegisterExporter<Keyframe>((key, writer) =>
             {
                 writer.WriteObjectStart();
                 writer.WritePropertyName("time");

@@ -1,6 +1,6 @@
 using Facebook.Unity;
 using MidaVel;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using PVBackendLogic;
 using PVBackendLogic.Caching;
 using PVBackendLogic.Events;
@@ -345,7 +345,7 @@ namespace MidaVel.Plugin.Backend
                                             {
                                                 try
                                                 {                                                    
-                                                    object player = JsonMapper.ToObject(gameVersion.PlayerResource.ResourceType, data);
+                                                    object player = JsonMapper.ToObject(data, gameVersion.PlayerResource.ResourceType);
                                                     SetDomObject("player", player);
                                                     ResourceHelper.SaveResourceToCache(gameVersion.PlayerResource, data);
                                                 } 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 namespace MidaVel.Plugin.SignupWizard
 {

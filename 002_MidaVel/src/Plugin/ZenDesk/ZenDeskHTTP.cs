@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.Networking;
 using System.Collections.Generic;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 namespace MidaVel.Plugin.ZenDesk
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 
 namespace MidaVel.Plugin.ZenDesk
 {
