@@ -55,7 +55,7 @@ namespace MidaVel.Plugin.SignupWizard
             }
             if (firstNameInput && firstNameValidation)
             {
-                firstNameInput.onValueChanged.AddListener(a => { FirsnameFieldValidation(); });
+                firstNameInput.onValueChanged.AddListener(a => { FirstNameFieldValidation(); });
             }
             if (surnameInput && surnameValidation)
             {
@@ -64,18 +64,18 @@ namespace MidaVel.Plugin.SignupWizard
             if (dayInput && dayValidation)
             {
                 dayInput.onValueChanged.AddListener(a => { DayfieldValidation(); });
-                dayInput.onValueChanged.AddListener(a => { ValidateBithdayForInput(); });
+                dayInput.onValueChanged.AddListener(a => { ValidateBirthdayForInput(); });
             }
             if (monthInput && monthValidation)
             {
                 monthInput.onValueChanged.AddListener(a => { MonthFieldValidation(); });
-                monthInput.onValueChanged.AddListener(a => { ValidateBithdayForInput(); });
+                monthInput.onValueChanged.AddListener(a => { ValidateBirthdayForInput(); });
 
             }
             if (yearInput && yearValidation)
             {
                 yearInput.onValueChanged.AddListener(a => { YearFieldValidation(); });
-                yearInput.onValueChanged.AddListener(a => { ValidateBithdayForInput(); });
+                yearInput.onValueChanged.AddListener(a => { ValidateBirthdayForInput(); });
             }
 
         }
@@ -116,7 +116,7 @@ namespace MidaVel.Plugin.SignupWizard
         }
     }
 
-    void FirsnameFieldValidation()
+    void FirstNameFieldValidation()
     {
         firstNameValidation.color = FirstNameValid ? UnityEngine.Color.white : UnityEngine.Color.red;
     }
@@ -137,7 +137,7 @@ namespace MidaVel.Plugin.SignupWizard
         yearValidation.color = YearValid ? UnityEngine.Color.white : UnityEngine.Color.red;
     }
 
-    void ValidateBithdayForInput()
+    void ValidateBirthdayForInput()
     {
         if (AgeValid.gameObject.activeSelf) AgeValid.gameObject.SetActive(!ValidAge);
     }
@@ -159,7 +159,7 @@ namespace MidaVel.Plugin.SignupWizard
 
             if(!CheckInputValid())
             {
-                FirsnameFieldValidation();
+                FirstNameFieldValidation();
                 LastnameFieldValidation();
                 DayfieldValidation();
                 MonthFieldValidation();
