@@ -137,13 +137,13 @@ namespace MidaVel.Plugin
 				}
 				else if (Application.internetReachability != NetworkReachability.NotReachable)
 				{
-					bool tokenRefreshSuceeded = false;
+					bool tokenRefreshSucceeded = false;
 					bool tokenRejected = false;
 					yield return HttpHelpers.PostCo(URL_REFRESH_TOKEN, "{}", (success, rc, data) =>
 					{
 						if (success)
 						{
-							tokenRefreshSuceeded = success;
+							tokenRefreshSucceeded = success;
 							TestAndStoreToken(IdentityBackend.NotificationIds.TokenRefreshed, data);
 							Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.IdentityLoaded, UserToken);
 							CheckTermsOnLogin();
@@ -155,13 +155,13 @@ namespace MidaVel.Plugin
 						}
 					});
 
-					if (!tokenRefreshSuceeded && tokenRejected)
+					if (!tokenRefreshSucceeded && tokenRejected)
 					{
 						// The token is invalid and we need to get a new device token. This is highly unlikely to happen.
 						yield return CreateDeviceToken();
 						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.TokenExpired);
 					}
-					else if (!tokenRefreshSuceeded)
+					else if (!tokenRefreshSucceeded)
 					{
 						// A server error or timeout: keep the token, as when offline.
 						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.IdentityLoaded, UserToken);

@@ -115,8 +115,8 @@ namespace MidaVel.Plugin.Backend
                 {
                     // List.Remove drops only the first equal entry, so a handler added twice stays
                     // registered once.
-                    bool removeSuccesful = _eventHandlers[eventId].Remove(handler);
-                    if (!removeSuccesful)
+                    bool removeSuccessful = _eventHandlers[eventId].Remove(handler);
+                    if (!removeSuccessful)
                         PVLog.Log("The callback we are trying to unregister did not exist: " + eventId);
                 }
                 else
@@ -136,8 +136,8 @@ namespace MidaVel.Plugin.Backend
             {
                 if (_eventHandlers.ContainsKey(eventId))
                 {
-                    bool removeSuccesful = _eventHandlers[eventId].Remove(handler);
-                    if (!removeSuccesful)
+                    bool removeSuccessful = _eventHandlers[eventId].Remove(handler);
+                    if (!removeSuccessful)
                         PVLog.Log("The callback we are trying to unregister did not exist: " + eventId);
                 }
                 else

@@ -134,9 +134,9 @@ namespace MidaVel.Plugin.SignupWizard
 
             this.email = email;
 
-            model.RecoverPassword(email, (succes) =>
+            model.RecoverPassword(email, (success) =>
             {
-                if (succes)
+                if (success)
                     flowState = FlowState.ForgotPasswordConfirmCode;
                 else
                     OnError(ErrorCode.RecoverPasswordRequestFailed);
@@ -376,7 +376,7 @@ namespace MidaVel.Plugin.SignupWizard
 
         public void ConnectwithFacebook()
         {
-            model.ConnectWithFacebook((success, grantedPermissions, ErrorCode) =>
+            model.ConnectWithFacebook((success, grantedPermissions, error) =>
                                       {
                                           if (success)
                                           {
@@ -407,7 +407,7 @@ namespace MidaVel.Plugin.SignupWizard
                                               }
                                               else
                                               {
-                                                  UnityEngine.Debug.Log(ErrorCode);
+                                                  UnityEngine.Debug.Log(error);
                                                   OnError(SignupController.ErrorCode.FacebookLoginFailed);
                                               }
                                           }
