@@ -710,18 +710,18 @@ namespace MidaVel.Plugin.Backend
             }
 
             // Get all game events to send. It is a concatenated list of events.
-            var gessEv = "[]"; // one file might be missing.  [] is then an empty JSON array
+            var eventsJson = "[]"; // one file might be missing.  [] is then an empty JSON array
 
             if (File.Exists(mapEventsLogFile[nextLogFile]))
             {
-                gessEv = File.ReadAllText(mapEventsLogFile[nextLogFile]);
+                eventsJson = File.ReadAllText(mapEventsLogFile[nextLogFile]);
 
                 // if the last element was not sent correctly, we will have the "," on the 
                 // end incorrectly. And we need to add the end tag "]" for array...
-                gessEv = gessEv.TrimEnd(',') + "]";
+                eventsJson = eventsJson.TrimEnd(',') + "]";
             }
             // Post Update Request
-            HttpPostJSON(PVSettings.Instance.GameBackendBaseURL + "/app/sync", gessEv, (err, responseCode, json) =>
+            HttpPostJSON(PVSettings.Instance.GameBackendBaseURL + "/app/sync", eventsJson, (err, responseCode, json) =>
             {
                 syncLogger.Append(ResponseLog.SyncAction.SYNC_END, err, responseCode.ToString());
                 // Failed to sync with server
@@ -810,11 +810,11 @@ namespace MidaVel.Plugin.Backend
 #region SendGameData
                         // Hack: Send an empty sync with the game data header to write player info from server in access logs 
                         // see comment at the method.
-                        HttpPostJSON(PVSettings.Instance.GameBackendBaseURL + "/app/sync", "[]", (failed, l, s) =>
+                        HttpPostJSON(PVSettings.Instance.GameBackendBaseURL + "/app/sync", "[]", (failed, code, error) =>
                         {
                             if (failed)
                             {
-                                Debug.LogError($"Sending Gamedata header failed with error {l}:{s}");
+                                Debug.LogError($"Sending Gamedata header failed with error {code}:{error}");
                             }
                             else if(ForceFullPlayerRetrieval)
                             {
