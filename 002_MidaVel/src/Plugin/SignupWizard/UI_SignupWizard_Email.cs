@@ -54,10 +54,10 @@ namespace MidaVel.Plugin.SignupWizard
         private bool IsFormValid()
         {
             var isValid = (IsEmail(emailInput.text));
-            var showPhoneError = !(emailInput.text == string.Empty);
+            var showEmailError = !(emailInput.text == string.Empty);
             
             
-            enterValidEmail.SetActive(showPhoneError && !isValid);
+            enterValidEmail.SetActive(showEmailError && !isValid);
             return isValid;
         }
 

@@ -97,7 +97,7 @@ namespace MidaVel.Plugin.SignupWizard
             return isValid;
         }
 
-        private void OnPasswordChanged(string arg0)
+        private void OnPasswordChanged(string value)
         {
             if (wrongPassword)
             {
