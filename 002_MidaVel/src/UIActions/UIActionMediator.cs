@@ -26,21 +26,19 @@ namespace MidaVel.UIActions
 
         void RemoveUIAction(object payload)
         {
-            if (payload is UIAction)
+            if (payload is UIAction action)
             {
-                UIAction temp = (UIAction)payload;
-                activeActions.Remove(temp);
+                activeActions.Remove(action);
             }
         }
         void AddUIAction(object payload)
         {
-            if (payload is UIAction)
+            if (payload is UIAction action)
             {
-                UIAction temp = (UIAction)payload;
-                activeActions.Add(temp);
+                activeActions.Add(action);
             }
         }
-        void SceneManager_activeSceneChanged(Scene arg0, Scene arg1)
+        void SceneManager_activeSceneChanged(Scene current, Scene next)
         {
             activeActions.Clear();
         }
