@@ -533,8 +533,7 @@ namespace MidaVel.Plugin
 
 				if (result.ResultDictionary.ContainsKey("name"))
 				{
-					string name = result.ResultDictionary["name"].ToString();
-					profile.name = name;
+					profile.name = result.ResultDictionary["name"].ToString();
 				}
 
 				callback(true, profile, string.Empty);

@@ -908,8 +908,7 @@ namespace MidaVel.Plugin.Backend
             www.chunkedTransfer = false;
             www.useHttpContinue = false;
 
-            var isnull = IdentityBackend.Instance.UserToken == null;
-            if(!isnull && IdentityBackend.Instance.UserToken.IsValid())
+            if(IdentityBackend.Instance.UserToken != null && IdentityBackend.Instance.UserToken.IsValid())
             {
                www.SetRequestHeader("Authorization", "Bearer " + IdentityBackend.Instance.UserToken);
             }

@@ -17,8 +17,7 @@ namespace MidaVel.Plugin.SignupWizard
             cancelButtonFirst.onClick.AddListener(gotoPasswordPanel);
 
             emailInput.onValueChanged.AddListener(OnEmailChanged);
-            string em = Backend.PVStorage.GetString("PVSignup.email", string.Empty);
-            emailInput.text = em;
+            emailInput.text = Backend.PVStorage.GetString("PVSignup.email", string.Empty);
         }
 
         private void OnDisable()
