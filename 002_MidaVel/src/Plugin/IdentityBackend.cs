@@ -3,7 +3,7 @@ using LoginResult = Facebook.Unity.ILoginResult;
 using AccessToken = Facebook.Unity.AccessToken;
 using GraphResult = Facebook.Unity.IGraphResult;
 using HttpMethod = Facebook.Unity.HttpMethod;
-using MidaVel.Plugin.LitJson;
+using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -137,13 +137,13 @@ namespace MidaVel.Plugin
 				}
 				else if (Application.internetReachability != NetworkReachability.NotReachable)
 				{
-					bool tokenRefreshSuceeded = false;
+					bool tokenRefreshSucceeded = false;
 					bool tokenRejected = false;
 					yield return HttpHelpers.PostCo(URL_REFRESH_TOKEN, "{}", (success, rc, data) =>
 					{
 						if (success)
 						{
-							tokenRefreshSuceeded = success;
+							tokenRefreshSucceeded = success;
 							TestAndStoreToken(IdentityBackend.NotificationIds.TokenRefreshed, data);
 							Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.IdentityLoaded, UserToken);
 							CheckTermsOnLogin();
@@ -155,13 +155,13 @@ namespace MidaVel.Plugin
 						}
 					});
 
-					if (!tokenRefreshSuceeded && tokenRejected)
+					if (!tokenRefreshSucceeded && tokenRejected)
 					{
 						// The token is invalid and we need to get a new device token. This is highly unlikely to happen.
 						yield return CreateDeviceToken();
 						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.TokenExpired);
 					}
-					else if (!tokenRefreshSuceeded)
+					else if (!tokenRefreshSucceeded)
 					{
 						// A server error or timeout: keep the token, as when offline.
 						Notifications.Instance.Dispatch(IdentityBackend.NotificationIds.IdentityLoaded, UserToken);
@@ -533,8 +533,7 @@ namespace MidaVel.Plugin
 
 				if (result.ResultDictionary.ContainsKey("name"))
 				{
-					string name = result.ResultDictionary["name"].ToString();
-					profile.name = name;
+					profile.name = result.ResultDictionary["name"].ToString();
 				}
 
 				callback(true, profile, string.Empty);
